@@ -1,0 +1,17 @@
+using System.Security.Cryptography;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Spine.Unity.Examples
+{
+	/// <summary>
+	/// Idle is 0 and so the default state.
+	/// </summary>
+	public enum SpineBeginnerBodyState
+	{
+		Idle,
+		Running,
+		Jumping
+	}
+}
