@@ -1,4 +1,3 @@
-using Spine.Unity;
 using UnityEngine;
 
 // Retrieve all refs that you need in OnEnable, and unregister in OnDisable

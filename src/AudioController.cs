@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Audio;
 using System;
 
 // this is an array indexing structure so it can survive domain reload/recompile

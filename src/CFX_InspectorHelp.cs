@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Profiling;
 
 public class CFX_InspectorHelp : MonoBehaviour {
 	public bool Locked = false;

@@ -1,4 +1,5 @@
 using ZaldeVo.ExtensionMethods;
+using DWTD4;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

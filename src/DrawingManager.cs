@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using DWTD4;
 using DWTD4.Extensions;
 using UnityEngine;
-using MoreMountains.NiceVibrations;
-using Beebyte.Obfuscator;
-using DWTD4.Obfuscation;
 
 // externally instantiated
 public class DrawingManager : MonoBehaviour

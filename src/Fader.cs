@@ -28,7 +28,7 @@ public class Fader : MonoBehaviour
 
     private void FadeOut(float _duration, System.Action _onMidpoint = null, System.Action _onFinish = null)
     {
-        StartCoroutine(ZennoNix.TimerLoop(_duration / 2, (t) =>
+        StartCoroutine(EdUtils.TimerLoop(_duration / 2, (t) =>
         {
             canvasGroup.alpha = t;
         }, () =>
@@ -42,7 +42,7 @@ public class Fader : MonoBehaviour
 
     private void FadeIn(float _duration, System.Action _onFinish)
     {
-        StartCoroutine(ZennoNix.TimerLoop(_duration / 2, (t) =>
+        StartCoroutine(EdUtils.TimerLoop(_duration / 2, (t) =>
         {
             canvasGroup.alpha = 1 - t;
         }, () =>

@@ -98,5 +98,14 @@ public enum LocIDs
     Piranha,
     Wizard,
     Icicle,
-    Laser
+    Laser,
+    /// <summary>
+    /// Appended, so Restore_Success is 162. BLANK is None, the value a TextField is sent before
+    /// any other, which leaves its label's line as it is.
+    /// </summary>
+    Restore_Success,
+    Restore_Error,
+    Restore_Sucess_desc,
+    Restore_Error_Desc,
+    BLANK = None
 }

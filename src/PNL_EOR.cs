@@ -1,11 +1,8 @@
 #pragma warning disable 0649 // 'field' is never assigned to, and will always have its default value
 using DWTD4;
-using I2.Loc;
-using Spine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

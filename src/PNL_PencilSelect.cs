@@ -182,6 +182,7 @@ public class PNL_PencilSelect : MonoBehaviour
     
     public void BtnBuyIap()
     {
+        Game.Inst.Pencils[currentIndex].IapPurchase();
         UpdateButtons();
     }
 }

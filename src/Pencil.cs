@@ -145,7 +145,7 @@ public class Pencil : PooledObject
         }
         // With a duration of zero the pencil is hidden immediately, yet it still goes through the
         // same finish path.
-        Game.Inst.StartCoroutine(fadeIe = ZennoNix.TimerLoop(hidePencilImmediately ? 0 : fadeTime, (t) =>
+        Game.Inst.StartCoroutine(fadeIe = EdUtils.TimerLoop(hidePencilImmediately ? 0 : fadeTime, (t) =>
         {
             spriteRenderer.color = spriteRenderer.color.SetAlpha(Mathf.Lerp(initAlpha, 0, t));
         }, () =>

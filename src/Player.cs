@@ -228,7 +228,7 @@ public class Player : PooledObject
         }
     }
 
-    public void Kill(GameObject _killer)
+    public void Kill(GameObject _killer = null)
     {
         // Makes killing idempotent: later kills in the same level are ignored.
         if(!Game.LevelStarted)
@@ -273,7 +273,7 @@ public class Player : PooledObject
             Pooling.Recycle(this);
             Game.PlayerInstance = null;
 
-            Game.Inst.StartCoroutine(ZennoNix.Delay(deathDelay, () =>
+            Game.Inst.StartCoroutine(EdUtils.Delay(deathDelay, () =>
             {
                 Game.Inst.SegmentTransition(false, false, false);
             }));

@@ -8,7 +8,7 @@ public class TimedDestroy : PooledObject
 {
     public void Destroy(float _delay)
     {
-        StartCoroutine(ZennoNix.Delay(_delay, () =>
+        StartCoroutine(EdUtils.Delay(_delay, () =>
         {
             Pooling.Recycle(this);
         }));

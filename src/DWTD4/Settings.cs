@@ -1,5 +1,4 @@
 using UnityEngine;
-using static DWTD4.DataField;
 
 namespace DWTD4
 {

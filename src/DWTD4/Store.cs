@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using System.Linq;
-using static DWTD4.DataField;
-using UnityEngine.SceneManagement;
 
 namespace DWTD4
 {
@@ -228,6 +226,12 @@ namespace DWTD4
             {
                 Game.Inst.ManuallyUnlockCurrentSketchbook();
                 PNL_SketchbookSelect.Inst.Refresh();
+            }
+            else if (Enum.TryParse(id, out LocIDs pencilId) && Game.PencilLookup.ContainsKey(pencilId))
+            {
+                Game.PencilLookup[pencilId].Unlocked = Pencil.AtLeastOneBought = true;
+                if (PNL_PencilSelect.Inst)
+                    PNL_PencilSelect.Inst.UpdateButtons();
             }
 
             StartCoroutine(EdUtils.NextFrame(() => UpdateButtons()));

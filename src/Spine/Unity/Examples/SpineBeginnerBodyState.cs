@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
