@@ -38,7 +38,7 @@ NAME is an object's name or the end of its path (Parent/Child); active objects c
         {
             case "tap":
                 var button = Find(w[1]).GetComponent<Button>();
-                if (!button) throw new ArgumentException($"{w[1]} is no button");
+                if (!button || !button.isActiveAndEnabled) throw new ArgumentException($"{w[1]} is no button on the screen");
                 button.onClick.Invoke();
                 Host.Step();
                 return null;
@@ -56,6 +56,7 @@ NAME is an object's name or the end of its path (Parent/Child); active objects c
                 return null;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
+                Host.Step();
                 Host.Step();
                 return null;
             case "wait":
@@ -75,11 +76,16 @@ NAME is an object's name or the end of its path (Parent/Child); active objects c
 
     static string Path(Transform t) => t.parent ? Path(t.parent) + "/" + t.name : t.name;
 
-    /// <summary>The object of that name or path end, active ones first.</summary>
+    /// <summary>
+    /// The object of that name (a clone's name without " (Clone)") or path end, active ones first;
+    /// NAME#N is the Nth (from 0) of the objects of that name, in the order they were made.
+    /// </summary>
     public static GameObject Find(string name)
     {
-        var found = GameObject.all.Where(g => g && (g.name == name || Path(g.transform).EndsWith("/" + name)))
-            .OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        int hash = name.LastIndexOf('#'), index = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 0;
+        if (hash > 0) name = name.Substring(0, hash);
+        var found = GameObject.all.Where(g => g && (g.name.Replace(" (Clone)", "") == name || Path(g.transform).EndsWith("/" + name)))
+            .OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(index).FirstOrDefault();
         if (!found) throw new ArgumentException($"no object {name}");
         return found;
     }
@@ -131,11 +137,12 @@ NAME is an object's name or the end of its path (Parent/Child); active objects c
     {
         var live = GameObject.all.Where(g => g && g.activeInHierarchy).ToList();
         var sb = new StringBuilder();
-        sb.AppendLine("screens: " + string.Join(", ", live.SelectMany(g => g.GetComponents<MonoBehaviour>())
-            .Where(c => c.enabled && c.GetType().Name.StartsWith("PNL_") && c.GetType().Name != "PNL_Popups").Select(c => c.GetType().Name.Substring(4))));
-        var popups = live.SelectMany(g => g.GetComponents<PNL_Popups>()).ToList();
-        sb.AppendLine("popup: " + string.Join(", ", popups.SelectMany(p => Enumerable.Range(0, p.transform.childCount)
-            .Select(i => p.transform.GetChild(i).gameObject).Where(c => c.activeSelf).Select(c => c.name))));
+        var panels = PanelManager.Instance.panels;
+        sb.AppendLine("screens: " + string.Join(", ", Enumerable.Range(0, panels.Length)
+            .Where(i => panels[i].gameObject.activeInHierarchy && i != (int)PanelID.Popups).Select(i => ((PanelID)i).ToString())));
+        var windows = PanelManager.Instance.popupController.transform;
+        sb.AppendLine("popup: " + string.Join(", ", Enumerable.Range(0, windows.childCount).Select(i => windows.GetChild(i).gameObject)
+            .Where(c => c.activeInHierarchy).Select(c => c.name)));
         foreach (var g in live)
         {
             foreach (var text in g.GetComponents<Text>())

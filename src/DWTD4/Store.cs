@@ -230,8 +230,6 @@ namespace DWTD4
             else if (Enum.TryParse(id, out LocIDs pencilId) && Game.PencilLookup.ContainsKey(pencilId))
             {
                 Game.PencilLookup[pencilId].Unlocked = Pencil.AtLeastOneBought = true;
-                if (PNL_PencilSelect.Inst)
-                    PNL_PencilSelect.Inst.UpdateButtons();
             }
 
             StartCoroutine(EdUtils.NextFrame(() => UpdateButtons()));

@@ -43,6 +43,12 @@ namespace UnityEngine.UI
         public Vector2 spacing;
     }
 
+    /// <summary>The scene's buttons: a tap runs onClick, as the inspector wired it.</summary>
+    public class Button : MonoBehaviour
+    {
+        public UnityEngine.Events.UnityEvent onClick = new UnityEngine.Events.UnityEvent();
+    }
+
     public class Shadow : MonoBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
