@@ -172,7 +172,7 @@ public static partial class Scene
         Body(trapDoor, RigidbodyType2D.Static);
         Box(trapDoor, 1.2f, 0.2f);
         Sprite(trapDoor, Color.white);
-        PersistentCalls.Add(moving.gameObject, button.onPush, trapDoor.AddComponent<TrapDoor>().Open);
+        button.onPush.AddListener(trapDoor.AddComponent<TrapDoor>().Open);
 
         // 3: the grabber claw, a wind area, a fragile floor.
         LevelSegment grabber = Segment("Level_Grabber", Environment.Construction, 3);
@@ -240,7 +240,7 @@ public static partial class Scene
         Box(rock, 0.5f, 0.5f, tag: "FallingKill");
         timed.objectSpawns = new[] { new LevelSegment.SpawnSpec { delay = 1, prefab = rock, position = new Vector3(0, 3, 0) } };
         timed.events = new[] { new LevelSegment.EventSpec { delay = 2, unityEvent = new UnityEvent() } };
-        PersistentCalls.Add(timed.gameObject, timed.events[0].unityEvent, gate.Move);
+        timed.events[0].unityEvent.AddListener(gate.Move);
         timed.completionTime = 6;
 
         var levels = new[] { basic, moving, grabber, bumper, eraser, timed };

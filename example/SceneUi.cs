@@ -237,8 +237,8 @@ public static partial class Scene
         level.characterImage = Img("Character", button.transform);
         level.starFills = new[] { Img("Star1", button.transform).gameObject, Img("Star2", button.transform).gameObject, Img("Star3", button.transform).gameObject };
         // The nav bar stays (empty: the HUD's NavMenuPanel shows no buttons).
-        PersistentCalls.Add(button.gameObject, button.onClick, () => Panels.SwitchToScreen(PanelID.LevelSelect, PanelID.HUD));
-        PersistentCalls.Add(button.gameObject, button.onClick, level.BtnPlayLevel);
+        button.onClick.AddListener(() => Panels.SwitchToScreen(PanelID.LevelSelect, PanelID.HUD));
+        button.onClick.AddListener(level.BtnPlayLevel);
         levelSelect.levelButtonPrefab = level;
         return levelSelect;
     }
@@ -287,7 +287,7 @@ public static partial class Scene
         book.enableWhenLocked = new[] { Ui("LockedState", scale) };
         book.disableWhenLocked = new[] { Ui("UnlockedState", scale) };
         book.comingSoonState = Off(Ui("ComingSoon", scale));
-        PersistentCalls.Add(button.gameObject, button.onClick, book.BtnSelect);
+        button.onClick.AddListener(book.BtnSelect);
         select.sketchbookButtonPrefab = book;
         return select;
     }
@@ -323,7 +323,7 @@ public static partial class Scene
         pencil.adWatchRequirement = Txt("AdsWatched", pencil.adCostObject.transform);
         pencil.buttonText = Txt("Name", button.transform);
         pencil.scalingTransform = button.transform;
-        PersistentCalls.Add(button.gameObject, button.onClick, pencil.BtnSelectPencil);
+        button.onClick.AddListener(pencil.BtnSelectPencil);
         select.pencilButtonPrefab = pencil;
         return select;
     }
