@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using ZaldeVo.ExtensionMethods;
 using UnityEngine.EventSystems;
 
 /// <summary>
@@ -66,19 +67,7 @@ public static class EdUtils
     /// </summary>
     public static IEnumerator TimerLoop(float _duration, Action<float> _onUpdate, Action _onFinish = null, bool _fixedUpdate = false)
     {
-        float time = 0;
-        while (true)
-        {
-            float t = _duration > 0 ? Mathf.Clamp01(time / _duration) : 1;
-            _onUpdate?.Invoke(t);
-            if (t >= 1)
-            {
-                break;
-            }
-            yield return _fixedUpdate ? new WaitForFixedUpdate() : null;
-            time += Time.deltaTime;
-        }
-        _onFinish?.Invoke();
+        return ZennoNix.TimerLoopCancellable(_duration, () => false, _onUpdate, _onFinish, null, _fixedUpdate);
     }
 
     /// <summary>
