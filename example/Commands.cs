@@ -23,11 +23,15 @@ NAME is an object's name or the end of its path (Parent/Child); active objects c
 
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-    /// <summary>Builds the scene and runs the first frame, as Unity does when the game starts.</summary>
+    /// <summary>
+    /// Builds the scene and runs the first frame, as Unity does when the game starts; the app then
+    /// has focus (OnApplicationFocus(true), as Unity sends at startup).
+    /// </summary>
     public void Start()
     {
         Scene.Build();
         Host.Step();
+        Host.SetFocus(true);
     }
 
     public string Run(string line)

@@ -17,7 +17,7 @@ public static partial class Scene
         return new[]
         {
             PencilPrefab("Pencil_Grey", LocIDs.Grey_Pencil, Rarity.Common, p => p.initiallyUnlocked = true),
-            PencilPrefab("Pencil_Blue", LocIDs.Blue_Pen, Rarity.Common, p => p.free = true),
+            PencilPrefab("Pencil_Blue", LocIDs.Blue_Pen, Rarity.Common, p => { p.free = true; p.coinCost = 100; }),
             PencilPrefab("Pencil_Orange", LocIDs.Orange_Pencil, Rarity.Rare, p => p.coinCost = 500),
             PencilPrefab("Pencil_Pink", LocIDs.Pink_Pen, Rarity.Rare, p => p.adCost = 3),
             PencilPrefab("Pencil_Sunset", LocIDs.Sunset, Rarity.Epic, p => { p.canIap = true; p.linePrefab = LinePrefab("Line_Sunset", true); }),

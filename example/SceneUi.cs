@@ -377,7 +377,7 @@ public static partial class Scene
         Btn("BtnEorBack", t, eor.BtnBack);
         Button share = Btn("BtnShare", t);
         ShareScreenButton shareButton = share.gameObject.AddComponent<ShareScreenButton>();
-        shareButton.screenshotText = "I finished level {0}!";
+        shareButton.screenshotText = "Can you finish this level?";
         share.onClick.AddListener(shareButton.ShareScreenshot);
         return eor;
     }

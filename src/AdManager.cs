@@ -124,7 +124,7 @@ public class AdManager : MonoBehaviour
 
     public static void SetBannerShown(bool shown)
     {
-        if ((!shown || !RemoteSync.BannerEnabled && Inst.debugForceBannerOn) && bannerShowing)
+        if ((!shown || !RemoteSync.BannerEnabled && !Inst.debugForceBannerOn) && bannerShowing)
         {
             // The editor toggles a placeholder object instead of the SDK banner.
             if (Application.isEditor)

@@ -84,7 +84,8 @@ public class PNL_HUD : MonoBehaviour
         {
             if (!Game.Inst.CurrentLevelSegment.HintEnabled && !Fader.Inst.gameObject.activeSelf)
             {
-                Game.HintsAvailable--;
+                if (!Store.UnlimitedHintsBought)
+                    Game.HintsAvailable--;
                 SetHintNotification(false);
                 AnalyticsManager.LogHint();
                 Game.Inst.CurrentLevelSegment.SetHintsEnabled(true);
