@@ -306,10 +306,10 @@ public static partial class Scene
     /// </summary>
     static void Validate(GameObject prefab)
     {
-        Set(prefabs.gameObject, "activeSelfField", true);
+        prefabs.gameObject.activeSelfField = true;
         foreach (MonoBehaviour behaviour in prefab.GetComponentsInChildren<MonoBehaviour>(true))
             behaviour.GetType().GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, null);
-        Set(prefabs.gameObject, "activeSelfField", false);
+        prefabs.gameObject.activeSelfField = false;
     }
 
     // ======================================================================== scene objects

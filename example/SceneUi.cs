@@ -133,7 +133,9 @@ public static partial class Scene
         Btn("BtnCoinBoostClose", coinBoost.transform, container.PopupCancelled);
 
         GameObject freeCoins = Window("FreeCoinsPopup", LocIDs.None);
+        // The amount's line of the table has no LocIDs; the inspector names it by number.
         popups.coinQtyLabel = Loc("FreeCoinsAmount", freeCoins.transform, LocIDs.None);
+        popups.coinQtyLabel.csvLine.index = 166;
         Btn("BtnWatchFreeCoins", freeCoins.transform, popups.BtnFreeCoins);
         Btn("BtnFreeCoinsClose", freeCoins.transform, container.PopupCancelled);
 

@@ -549,6 +549,7 @@ public class JobsCompleteToPopupsTests
         Assert.InRange(offered, 100, 200);
         Run(c, "tap BtnFreeCoinsClose;wait 0.1;tap BtnFreeCoins");
         Assert.Equal(offered, PlayerPrefs.GetInt("CurrentFreeCoins"));
+        Assert.Contains($"FreeCoinsAmount: +{offered} free coins", Commands.Screen());
 
         Run(c, "tap BtnWatchFreeCoins;wait 0.5");
         Assert.Equal(offered, Game.TotalCoins);
