@@ -170,8 +170,8 @@ public class Player : PooledObject
         // the player.
         StartCoroutine(ZennoNix.TimerLoopCancellable(3f, () => rb.velocity.magnitude > minMovementSpeed || Game.Inst.CurrentLevelSegment.BlockedCountdownOverrideRigidbodiesMoving, (t) =>
         {
-            // Shows 1, 2, then 3 as t rises: at t = 0.5 it displays 2.
-            PNL_HUD.Inst.countdownText.text = ((int)(3f * t) + 1).ToString();
+            // Counts down 3, 2, then 1 as t rises: at t = 0.5 it displays 2.
+            PNL_HUD.Inst.countdownText.text = (3 - (int)(3f * t)).ToString();
         },
         () =>
         {

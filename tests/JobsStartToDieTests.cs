@@ -71,13 +71,13 @@ public class JobsStartToDieTests
     [Fact]
     public void ChooseASketchbook()
     {
-        var c = Run(Play.Start(() => PlayerPrefs.SetInt("StarRating_0_0", 2)), "tap BtnTapToPlay", "wait 1");
+        var c = Run(Play.Start(() => { for (int i = 0; i < 4; i++) PlayerPrefs.SetInt($"StarRating_0_{i}", 1); }), "tap BtnTapToPlay", "wait 1");
         Assert.Equal("1-8", Child("SketchbookButton#0", "Scale/LevelRange").GetComponent<Text>().text);
         Assert.False(Commands.Find("BtnUnlockNow").activeSelf);
 
         Run(c, "tap BtnNextBook", "wait 2");
         Assert.Equal(1, Game.Inst.CurrentSketchbookIndex);
-        Assert.Equal("2/9", Child("SketchbookButton#1", "Scale/StarsRequired").GetComponent<Text>().text);
+        Assert.Equal("4/9", Child("SketchbookButton#1", "Scale/StarsRequired").GetComponent<Text>().text);
         Assert.Equal("Locked", Play.Find<Animator>("SketchbookButton#1").CurrentState);
         Assert.True(Commands.Find("BtnUnlockNow").activeSelf);
         Run(c, "tap SketchbookButton#1", "wait 1"); // locked: stays
@@ -85,7 +85,7 @@ public class JobsStartToDieTests
 
         Run(c, "tap BtnPrevBook", "wait 1", "tap SketchbookButton#0", "wait 1");
         Assert.StartsWith("screens: LevelSelect", Commands.Screen());
-        Assert.Equal("1", Child("LevelButton#0", "Number").GetComponent<Text>().text);
+        Assert.Equal("5", Child("LevelButton#0", "Number").GetComponent<Text>().text); // the page of the first unplayed level
         Assert.Empty(Play.Errors);
     }
 
@@ -124,6 +124,7 @@ public class JobsStartToDieTests
         Assert.Equal(390, Play.Find<RectTransform>("StarMarker3").anchoredPosition.x, 3);
         Assert.Equal("Art_Outdoor", Game.PlayerInstance.CurrentArt.name);
         Assert.Equal(Game.Inst.CurrentLevelSegment.BgColor, MainCam.Inst.cam.backgroundColor);
+        Assert.Equal(ViewportBars.Inst.colorPerEnvironment[1], Play.Find<SpriteRenderer>("BarTop").color); // Outdoor
         Assert.Contains("Amb_Outdoor_Lp", AudioController.Instance.Playing);
         Assert.True(DrawingManager.Inst.enabled);
         Assert.False(Commands.Find("Fader").activeSelf);
@@ -143,6 +144,7 @@ public class JobsStartToDieTests
         Assert.False(Game.LevelStarted);
 
         c.Run("wait 0.1");
+        Assert.InRange(DrawingManager.Inst.PencilInstance.GetComponentInChildren<SpriteRenderer>().color.a, 0.1f, 0.9f); // fading
         Assert.True(Game.LevelStarted);
         Assert.True(Game.PlayerInstance.rb.simulated);
         Assert.Equal("Walk", Game.PlayerInstance.CurrentArt.Anim.CurrentState);
@@ -177,6 +179,8 @@ public class JobsStartToDieTests
         Vector3 at = pencil.transform.position;
         c.Run("wait 0.3");
         Assert.NotEqual(at, pencil.transform.position);
+        c.Run("wait 4"); // 2.55 s along the lines, 0.3 s fade, 1 s pause: replaying
+        Assert.Contains(Live("Pencil_Grey"), g => g.transform.parent == null);
         Assert.Empty(Play.Errors);
     }
 

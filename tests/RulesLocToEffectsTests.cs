@@ -299,7 +299,7 @@ public class RulesLocToEffectsTests
 
     [Theory]
     [InlineData(5, "5.00 FPS", true)]
-    [InlineData(20, "20.00 FPS", false)]
+    [InlineData(29, "29.00 FPS", false)]
     public void FpsIsAveragedPerIntervalAndColouredByThreshold(int fps, string shown, bool red)
     {
         var c = Play.Start();

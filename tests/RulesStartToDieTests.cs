@@ -19,6 +19,7 @@ public class RulesStartToDieTests
     [InlineData("", "", false, 0, false, 0, 0)]
     [InlineData("1,1,1,1,1,1,1,1", "", false, 8, false, 0, 0)]
     [InlineData("1,1,1,1,1,1,1,1", "", true, 8, true, 1, 0)]
+    [InlineData("2,1,1,1,1,1,1,1", "", false, 9, true, 1, 0)] // exactly the 9 required
     [InlineData("3,3,3,3,3,3,3,3", "2,1", false, 27, true, 1, 1)]
     public void StarsAreTotalledBooksUnlockedAndTheLowestLevelPicked(string book1, string book2, bool bought, int total, bool book2Open, int book, int level)
     {
@@ -33,6 +34,8 @@ public class RulesStartToDieTests
         Assert.Equal((book, level), (Game.Inst.CurrentSketchbookIndex, Game.Inst.CurrentLevelIndex));
         c.Run("tap BtnTapToPlay");
         Assert.Equal($"{total}/30", Text("StarsText"));
+        Run(c, "wait 1", "tap BtnNextBook", "wait 2");
+        Assert.Equal(total > 0 && !book2Open, Commands.Find("BtnUnlockNow").activeSelf);
     }
 
     [Theory]
@@ -63,6 +66,7 @@ public class RulesStartToDieTests
         Run(c, $"tap LevelButton#{button}", "wait 2");
         Assert.Equal(ink, Game.LeadLeft, 3);
         Assert.Equal(ink, Game.Inst.CurrentLevelSegment.FullLeadDistance, 3);
+        Assert.All(Live("Undrawable"), u => Assert.Equal(0.2f, u.GetComponent<SpriteRenderer>().color.a, 2)); // flashed
     }
 
     [Theory]
@@ -224,6 +228,8 @@ public class RulesStartToDieTests
         Assert.StartsWith("screens: LevelSelect", Commands.Screen());
         Assert.Equal(new[] { "9", "10" }, Numbers());
         Assert.Equal(1, PlayerPrefs.GetInt("SketchbookUnlockShown_1"));
+        Run(c, "tap LevelButton#0", "wait 2");
+        Assert.Equal("Level 9", Text("HUD/LevelText"));
         Assert.Empty(Play.Errors);
     }
 
@@ -271,7 +277,7 @@ public class RulesStartToDieTests
         float speed = Game.PlayerInstance.speed;
         Game.PlayerInstance.speed = 0; // a wall holds it
         c.Run("wait 2.2");
-        Assert.Equal("1", Text("CountdownText"));
+        Assert.Equal("3", Text("CountdownText"));
         c.Run("wait 1.2");
         Assert.Equal("2", Text("CountdownText"));
         if (moves) Game.PlayerInstance.speed = speed;
