@@ -7,13 +7,11 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>Jobs 9-16 (complete a level ... popups and navigation), then the rules they rest on.</summary>
 public class JobsCompleteToPopupsTests
 {
-    const string Menu = "tap BtnTapToPlay;wait 1";
-    const string Level1 = Menu + ";tap SketchbookButton;wait 1;tap LevelButton;wait 2";
-    const string Line = "draw -3,-1.5 -1,-1.2 1,-1.2 2.5,-1.5"; // 2.7 of level 1's 9 ink
     const string Line2 = "draw -3,1 -1,1.2 1,1.2 2.5,1";
     const string Win = "contact Player Goal enter;wait 8";
     const string SevenRated = "StarRating_0_0=3,StarRating_0_1=3,StarRating_0_2=3,StarRating_0_3=3,StarRating_0_4=3,StarRating_0_5=3,StarRating_0_6=3";
@@ -27,12 +25,6 @@ public class JobsCompleteToPopupsTests
         EnableSwitch.Init();
         Run(c, commands);
         return c;
-    }
-
-    static void Run(Commands c, string commands)
-    {
-        foreach (string line in (commands ?? "").Split(';'))
-            c.Run(line.Trim());
     }
 
     static void Save(string prefs)
@@ -54,13 +46,11 @@ public class JobsCompleteToPopupsTests
         }
     }
 
-    static string T(string name) => Play.Find<Text>(name).text;
     static bool On(string name) => Commands.Find(name).activeInHierarchy;
     static string Line0(int i) => Commands.Screen().Split('\n')[i].Trim();
     static string Screens => Line0(0);
     static string Popup => Line0(1).Substring("popup:".Length).Trim();
     static string Ago(double hours) => DateTime.Now.AddHours(-hours).ToString();
-    static float Volume(string category) => AudioController.Instance.AudioCategories.First(a => a.Name == category).Volume;
 
     // ---------------------------------------------------------------- one test a job
 
@@ -70,12 +60,12 @@ public class JobsCompleteToPopupsTests
         Go(null, Level1 + ";" + Line + ";wait 1;" + Win);
 
         Assert.Equal("screens: EOR, Nav, Currency", Screens);
-        Assert.Equal("Level 1 Completed!", T("LevelCompleteText"));
-        Assert.Equal("+200", T("CoinsEarnedText"));
+        Assert.Equal("Level 1 Completed!", Text("LevelCompleteText"));
+        Assert.Equal("+200", Text("CoinsEarnedText"));
         Assert.True(On("EOR/Star1") && On("EOR/Star2") && On("EOR/Star3"));
-        Assert.Equal("200", T("Currency/Coins"));
-        Assert.Equal("3/30", T("StarsText"));
-        Assert.Equal("3/15", T("JackpotStars"));
+        Assert.Equal("200", Text("Currency/Coins"));
+        Assert.Equal("3/30", Text("StarsText"));
+        Assert.Equal("3/15", Text("JackpotStars"));
         AssertPrefs("StarRating_0_0=3,TotalCoins=200,JackpotStars=3");
         Assert.Empty(Play.Errors);
     }
@@ -85,16 +75,16 @@ public class JobsCompleteToPopupsTests
     {
         var c = Go("JackpotStars=14", Level1 + ";" + Win + ";tap BtnJackpot");
         Assert.Equal("screens: EOR, Nav, Currency, Jackpot", Screens);
-        Assert.Equal("200", T("CoinsCollected"));
+        Assert.Equal("200", Text("CoinsCollected"));
 
         Run(c, "tap BtnSpin;wait 3.5");
-        int won = int.Parse(T("CoinsWon"));
+        int won = int.Parse(Text("CoinsWon"));
         Assert.Contains(won, new[] { 300, 400, 600, 1000 });
-        Assert.Equal("0/15", T("JackpotStars"));
+        Assert.Equal("0/15", Text("JackpotStars"));
         Run(c, "tap BtnJackpotClose;wait 7"); // up to 60 coins fly, 0.1 s apart
 
         Assert.Equal("screens: EOR, Nav, Currency", Screens);
-        Assert.Equal("+" + won, T("CoinsEarnedText"));
+        Assert.Equal("+" + won, Text("CoinsEarnedText"));
         Assert.Equal(won, Game.TotalCoins);
         Run(c, "key Escape;wait 2"); // closing again (leaving the screen) pays nothing more
         Assert.Equal(won, Game.TotalCoins);
@@ -109,7 +99,7 @@ public class JobsCompleteToPopupsTests
         Assert.Equal(new[] { "Grey Pencil", "Blue Pen", "Pink Pen", "Orange Pencil", "Sunset" }, names);
 
         Run(c, "tap BtnNextPencil;wait 1;tap BtnNextPencil;wait 1;tap BtnBuyPencilCoins");
-        Assert.Equal("100", T("Currency/Coins"));
+        Assert.Equal("100", Text("Currency/Coins"));
         Assert.DoesNotContain("CostText: 500", Commands.Screen());
         Run(c, "tap BtnEquip");
 
@@ -123,18 +113,18 @@ public class JobsCompleteToPopupsTests
     public void Job12_Store_ShowsRemoteQuantityDeclinesThenAwardsAPaidPack()
     {
         var c = Go(null, Menu + ";tap BtnStore", () => RemoteSettings.Set("dw4coins2_qty", 1500));
-        Assert.Equal("$0.99", T("BtnBuyCoinPack2/Price"));
-        Assert.Equal("x1500", T("BtnBuyCoinPack2/Quantity"));
+        Assert.Equal("$0.99", Text("BtnBuyCoinPack2/Price"));
+        Assert.Equal("x1500", Text("BtnBuyCoinPack2/Quantity"));
 
         Run(c, "tap BtnBuyCoinPack2");
         Assert.Equal("MessagePopup", Popup);
-        Assert.Equal("Purchase failed", T("MessageTitle"));
+        Assert.Equal("Purchase failed", Text("MessageTitle"));
         Assert.Equal(0, Game.TotalCoins);
 
         Run(c, "tap BtnMessageConfirm");
         UnityPurchasing.CompletePurchaseForTest(Store.MediumCoinPackCode);
         Host.Step();
-        Assert.Equal("1,500", T("Currency/Coins"));
+        Assert.Equal("1,500", Text("Currency/Coins"));
         Assert.Equal("", Popup);
     }
 
@@ -142,7 +132,7 @@ public class JobsCompleteToPopupsTests
     public void Job13_TimedOffers_StarterPackCountdownAndCoinBoostForAnAd()
     {
         var c = Go(null, Menu);
-        Assert.StartsWith("47:59:", T("FppTimer"));
+        Assert.StartsWith("47:59:", Text("FppTimer"));
         Assert.False(Store.Inst.CoinBoostActive);
 
         Run(c, "tap BtnCoinBoost");
@@ -152,7 +142,7 @@ public class JobsCompleteToPopupsTests
         Assert.Equal("", Popup);
         Assert.True(Store.Inst.CoinBoostActive);
         Assert.False(On("BtnCoinBoost"));
-        Assert.StartsWith("59:5", T("Nav/CoinBoost/CoinBoostTimer"));
+        Assert.StartsWith("59:5", Text("Nav/CoinBoost/CoinBoostTimer"));
         Assert.True((DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("CoinBoostStartTime"))).TotalSeconds < 5);
     }
 
@@ -163,7 +153,7 @@ public class JobsCompleteToPopupsTests
         Go("LastInterstitital=" + DateTime.Now.AddSeconds(-200), Level1);
 
         Assert.Equal(shown + 1, IronSource.Agent.InterstitialsShown);
-        Assert.Equal("Level 1", T("LevelText"));
+        Assert.Equal("Level 1", Text("LevelText"));
         Assert.Empty(Play.Errors);
     }
 
@@ -189,7 +179,7 @@ public class JobsCompleteToPopupsTests
     {
         var c = Go(null, "key Escape");
         Assert.Equal("QuitPopup", Popup);
-        Assert.Equal("Are you sure you want to quit?", T("QuitPopupTitle"));
+        Assert.Equal("Are you sure you want to quit?", Text("QuitPopupTitle"));
 
         Run(c, "tap BtnQuit");
         Assert.True(Host.Quit);
@@ -223,13 +213,13 @@ public class JobsCompleteToPopupsTests
     {
         var c = Go(null, Level1 + ";" + Line + ";" + Line2 + ";wait 0.5;contact Player Goal enter;wait 3;tap BtnDoubleCoins;wait 6");
         Assert.Equal(200, Game.TotalCoins);
-        Assert.Equal("+200", T("CoinsEarnedText"));
+        Assert.Equal("+200", Text("CoinsEarnedText"));
         Assert.False(On("BtnDoubleCoins"));
 
         Run(c, "tap BtnBonusStar3;wait 2");
         Assert.True(On("EOR/Star3"));
         Assert.False(On("BtnBonusStar3"));
-        Assert.Equal("3/30", T("StarsText"));
+        Assert.Equal("3/30", Text("StarsText"));
         AssertPrefs("StarRating_0_0=3,JackpotStars=3,TotalCoins=200");
     }
 
@@ -237,14 +227,14 @@ public class JobsCompleteToPopupsTests
     public void Complete_LastLevelOfABook_MovesToTheNextBook()
     {
         var c = Go(SevenRated, Menu + ";tap SketchbookButton;wait 1;tap LevelButton#3;wait 2;" + Win);
-        Assert.Equal("Level 8 Completed!", T("LevelCompleteText"));
+        Assert.Equal("Level 8 Completed!", Text("LevelCompleteText"));
         Run(c, "tap BtnNextLevel;wait 0.2");
         Assert.StartsWith("screens: SketchbookSelect", Screens);
 
         Run(c, "wait 5");
         Assert.StartsWith("screens: LevelSelect", Screens);
         Assert.Equal(1, Game.Inst.CurrentSketchbookIndex);
-        Assert.Equal("9", T("LevelButton (Clone)/Number"));
+        Assert.Equal("9", Text("LevelButton (Clone)/Number"));
         Assert.Null(Game.Inst.CurrentLevelSegment);
         AssertPrefs("SketchbookUnlockShown_1=1,StarRating_0_7=3");
     }
@@ -263,7 +253,7 @@ public class JobsCompleteToPopupsTests
         }
         finally { IronSource.Agent.RewardedVideoAvailable = true; }
         Assert.Equal(popup, Popup);
-        if (popup == "MessagePopup") Assert.Equal("Enjoying the game?", T("MessageTitle"));
+        if (popup == "MessagePopup") Assert.Equal("Enjoying the game?", Text("MessageTitle"));
         AssertPrefs(prefs);
     }
 
@@ -279,7 +269,7 @@ public class JobsCompleteToPopupsTests
         for (int i = 0; i < 200; i++)
         {
             Run(c, "tap BtnSpin;wait 0.25");
-            first[Array.IndexOf(spins, T("CoinsWon"))]++;
+            first[Array.IndexOf(spins, Text("CoinsWon"))]++;
         }
         float[] weights = { 0.4f, 0.35f, 0.2f, 0.05f };
         for (int i = 0; i < 4; i++)
@@ -289,7 +279,7 @@ public class JobsCompleteToPopupsTests
         for (int i = 0; i < 40; i++)
         {
             Run(c, "tap BtnRespin;wait 0.25");
-            respun[Array.IndexOf(spins, T("CoinsWon"))]++;
+            respun[Array.IndexOf(spins, Text("CoinsWon"))]++;
         }
         Assert.Equal(0, respun[0]);
         Assert.True(respun[1] > 0 && respun[2] > 0);
@@ -304,7 +294,7 @@ public class JobsCompleteToPopupsTests
         Run(c, "tap BtnJackpot");
 
         Assert.Equal("NoCoinsPopup", Popup);
-        Assert.Equal("No coins earned", T("NoCoinsPopupTitle"));
+        Assert.Equal("No coins earned", Text("NoCoinsPopupTitle"));
         Assert.DoesNotContain("Jackpot", Screens);
     }
 
@@ -322,7 +312,7 @@ public class JobsCompleteToPopupsTests
     public void Pencil_UnlocksOnTheNthAdWatched()
     {
         var c = Go(null, Menu + ";tap BtnPencils;wait 1;tap BtnNextPencil;wait 1;tap BtnWatchPencilAd;wait 0.5;tap BtnWatchPencilAd;wait 0.5");
-        Assert.Equal("2/3", T("AdsWatched"));
+        Assert.Equal("2/3", Text("AdsWatched"));
         Assert.False(On("BtnEquip"));
 
         Run(c, "tap BtnWatchPencilAd;wait 0.5");
@@ -346,7 +336,7 @@ public class JobsCompleteToPopupsTests
     {
         var c = Go(saved, open + ";tap " + buy + (close == null ? "" : ";tap " + close));
         Assert.Equal("MessagePopup", Popup);
-        Assert.Equal("Purchase failed", T("MessageTitle"));
+        Assert.Equal("Purchase failed", Text("MessageTitle"));
         Assert.DoesNotContain(awarded.Split(','), kv => PlayerPrefs.GetInt(kv.Split('=')[0]) == int.Parse(kv.Split('=')[1]));
 
         Run(c, "tap BtnMessageConfirm");
@@ -366,7 +356,7 @@ public class JobsCompleteToPopupsTests
         Run(c, "tap BtnRestorePurchases");
 
         Assert.Equal(restores ? "MessagePopup" : "", Popup);
-        if (restores) Assert.Equal("Restore successful", T("MessageTitle"));
+        if (restores) Assert.Equal("Restore successful", Text("MessageTitle"));
         Assert.Equal(restores, Purchaser.S_PurchasesRestored);
         Assert.Equal(!restores, On("BtnRestorePurchases"));
     }
@@ -381,7 +371,7 @@ public class JobsCompleteToPopupsTests
         string start = Ago(hoursAgo);
         Go("FppStartTime=" + start, Menu);
 
-        Assert.StartsWith(shows, T("FppTimer"));
+        Assert.StartsWith(shows, Text("FppTimer"));
         Assert.Equal(restarted, PlayerPrefs.GetString("FppStartTime") != start);
         Assert.True(On("BtnFpp"));
     }
@@ -398,7 +388,7 @@ public class JobsCompleteToPopupsTests
         Go((secondsAgo < 0 ? "" : "LastInterstitital=" + DateTime.Now.AddSeconds(-secondsAgo) + ",") + "NoAdsBought=" + (noAds ? 1 : 0), Level1);
 
         Assert.Equal(shown, IronSource.Agent.InterstitialsShown);
-        Assert.Equal("Level 1", T("LevelText"));
+        Assert.Equal("Level 1", Text("LevelText"));
         Assert.NotEmpty(PlayerPrefs.GetString("LastInterstitital"));
     }
 
@@ -468,7 +458,7 @@ public class JobsCompleteToPopupsTests
         finally { IronSource.Agent.RewardedVideoAvailable = true; }
 
         Assert.True(On("AdUnavailable"));
-        Assert.Contains("No video available right now", T("AdUnavailableText"));
+        Assert.Contains("No video available right now", Text("AdUnavailableText"));
         Assert.Equal(shown, IronSource.Agent.RewardedVideosShown);
         Assert.Equal(0, Game.TotalCoins);
         Run(c, "tap BtnAdUnavailableOk;tap BtnFreeCoinsClose");

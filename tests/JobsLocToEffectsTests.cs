@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using DWTD4;
@@ -8,28 +7,11 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>Jobs 17-23, one short test each, played from the example's scene.</summary>
 public class JobsLocToEffectsTests
 {
-    /// <summary>Plays level `index` of the first book from the main menu, through the level select screen.</summary>
-    internal static Commands Level(int index, Action saved = null)
-    {
-        var c = Play.Start(saved);
-        c.Run("tap BtnTapToPlay");
-        c.Run("wait 1");
-        c.Run("tap SketchbookButton");
-        c.Run("wait 1");
-        for (int page = 0; page < index / 4; page++) c.Run("tap BtnPageUp");
-        c.Run("tap LevelButton#" + index % 4);
-        c.Run("wait 2");
-        return c;
-    }
-
-    internal const string Line = "draw -3,-1.5 -1,-1.2 1,-1.2 2.5,-1.5";
-
-    internal static string Text(string name) => Commands.Find(name).GetComponent<Text>().text;
-
     [Fact]
     public void Job17_LabelsAndPencilNamesComeFromTheTable()
     {
@@ -71,7 +53,7 @@ public class JobsLocToEffectsTests
     [Fact]
     public void Job19_MovingLevelPlatformMovesAndButtonOpensTrapDoor()
     {
-        var c = Level(1);
+        var c = ToLevel(1);
         Assert.Contains("LevelText: Level 2", Commands.Screen());
         var platform = Commands.Find("MovingPlatform").transform;
         c.Run("wait 0.5");
@@ -87,7 +69,7 @@ public class JobsLocToEffectsTests
     [Fact]
     public void Job20_ShareWritesASquareScreenshotAndSharesIt()
     {
-        var c = Level(0);
+        var c = ToLevel(0);
         c.Run(Line);
         c.Run("wait 1");
         c.Run("contact Player Goal enter");
@@ -152,7 +134,7 @@ public class JobsLocToEffectsTests
     [Fact]
     public void Job23_DeathEffectGoesBackToThePoolWhenDone()
     {
-        var c = Level(0);
+        var c = ToLevel(0);
         c.Run(Line);
         c.Run("wait 1");
         c.Run("contact Player Spikes enter");

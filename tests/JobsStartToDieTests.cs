@@ -1,36 +1,16 @@
 // Jobs 1-8 (start, sketchbook, level, play, draw, erase, hints, die and retry): one test a job on the
 // example's scene, through the typed commands a player would give.
-using System;
 using System.Linq;
 using DWTD4;
 using GameAnalyticsSDK;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class JobsStartToDieTests
 {
-    internal static Commands Run(Commands c, params string[] lines)
-    {
-        foreach (string line in lines) c.Run(line);
-        return c;
-    }
-
-    /// <summary>Main menu to the level list of the first book.</summary>
-    internal static Commands ToLevels(Action saved = null) =>
-        Run(Play.Start(saved), "tap BtnTapToPlay", "wait 1", "tap SketchbookButton", "wait 1");
-
-    /// <summary>Plays the nth level button of the first page (0-based), through the fade.</summary>
-    internal static Commands ToLevel(int button = 0, Action saved = null) =>
-        Run(ToLevels(saved), $"tap LevelButton#{button}", "wait 2");
-
-    internal static string Text(string name) => Play.Find<Text>(name).text;
-
-    /// <summary>The active objects of that name (clones without " (Clone)").</summary>
-    internal static GameObject[] Live(string name) => GameObject.all
-        .Where(g => g && g.activeInHierarchy && g.name.Replace(" (Clone)", "") == name).ToArray();
-
-    internal static GameObject Child(string name, string path)
+    static GameObject Child(string name, string path)
     {
         Transform t = Commands.Find(name).transform;
         foreach (string part in path.Split('/'))
@@ -53,8 +33,8 @@ public class JobsStartToDieTests
         Assert.Contains("screens: MainMenu", Commands.Screen());
         Assert.Equal(2, Game.Inst.CurrentLevelIndex); // the lowest-scored level
         Assert.Equal("Pencil_Blue", DrawingManager.Inst.PencilInstance.name);
-        Assert.Equal(0, AudioController.Instance.AudioCategories.First(a => a.Name == "SFX").Volume);
-        Assert.Equal(1, AudioController.Instance.AudioCategories.First(a => a.Name == "Music").Volume);
+        Assert.Equal(0, Volume("SFX"));
+        Assert.Equal(1, Volume("Music"));
         GameAnalytics.Sent.Clear();
 
         Run(c, "tap BtnTapToPlay", "wait 1");
@@ -107,9 +87,6 @@ public class JobsStartToDieTests
         Assert.Equal(6, Game.Inst.CurrentLevelIndex);
         Assert.Empty(Play.Errors);
     }
-
-    internal static string[] Numbers() => GameObject.all.Where(g => g && g.activeInHierarchy && g.name == "Number")
-        .Select(g => g.GetComponent<Text>().text).ToArray();
 
     [Fact]
     public void PlayALevel()

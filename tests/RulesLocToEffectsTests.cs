@@ -6,7 +6,7 @@ using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
-using static JobsLocToEffectsTests;
+using static Play;
 
 /// <summary>The rules and branches jobs 17-23 rest on.</summary>
 public class RulesLocToEffectsTests
@@ -118,7 +118,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void MovingPlatformLoopsFromItsStart()
     {
-        var c = Level(1);
+        var c = ToLevel(1);
         float y = Pos("MovingPlatform").y;
         c.Run("wait 0.5");
         Assert.True(Pos("MovingPlatform").y < y, "wrapped to the bottom after a full pass");
@@ -130,7 +130,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void MovingPlatformStopsAtADrawnLineInItsPath()
     {
-        var c = Level(1);
+        var c = ToLevel(1);
         c.Run("wait 0.5");
         c.Run("draw -1.8,-0.5 -0.2,-0.5");
         c.Run("wait 1");
@@ -145,7 +145,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void GateOpenedByTheTimedEventMovesBack()
     {
-        var c = Level(5);
+        var c = ToLevel(5);
         c.Run(Line);
         c.Run("wait 3.2");
         Assert.Equal(0.5f, Pos("Gate").y, 2);
@@ -159,7 +159,7 @@ public class RulesLocToEffectsTests
     [InlineData(true, -2f)]
     public void PhysicsButtonReleasesWhenNothingTaggedStillPressesIt(bool lineStays, float buttonY)
     {
-        var c = Level(1);
+        var c = ToLevel(1);
         c.Run("draw 1.5,-1.5 2,-1.5");
         c.Run("contact Player PhysicsButton enter");
         c.Run("contact Line PhysicsButton enter");
@@ -174,7 +174,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void FragileFloorCracksThenBreaksOnALaterContact()
     {
-        var c = Level(2);
+        var c = ToLevel(2);
         var floor = Play.Find<FragileFloor>("FragileFloor");
         c.Run("contact Player FragileFloor enter");
         Assert.Same(floor.triggerSprite, floor.spriteRenderer.sprite);
@@ -190,7 +190,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void GrabberDropsOntoThePlayerBelowKillsItAndRisesBack()
     {
-        var c = Level(2);
+        var c = ToLevel(2);
         c.Run("draw -3.5,-1.9 -3,-1.9");
         c.Run("wait 0.2");
         Commands.Find("Player").transform.position = new Vector3(0, -1.6f, 0);
@@ -207,7 +207,7 @@ public class RulesLocToEffectsTests
     [InlineData(10, false)]
     public void WindPushesBodiesOnItsLayersAlongItsRight(int layer, bool pushed)
     {
-        var c = Level(2);
+        var c = ToLevel(2);
         var body = Add<Rigidbody2D>("Crate", typeof(BoxCollider2D));
         body.gameObject.layer = layer;
         body.transform.position = new Vector3(-2, -0.5f, 0);
@@ -226,7 +226,7 @@ public class RulesLocToEffectsTests
     [InlineData(-2, -1)]
     public void BumperBouncesThePlayerAndTurnsItTheWayItGoes(float vx, float facing)
     {
-        var c = Level(3);
+        var c = ToLevel(3);
         c.Run($"contact Bumper Player enter {vx} -3 1");
         var player = Play.Find<Player>("Player");
         Assert.Equal(new Vector2(vx * 1.5f, 4.5f), player.rb.velocity);
@@ -237,7 +237,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void SlackRopeSagsBetweenItsEnds()
     {
-        var c = Level(3);
+        var c = ToLevel(3);
         var rope = Commands.Find("PulleyWeightA").GetComponent<LineRenderer>();
         Assert.Equal(0.5f + 1.5f * 4 / 9, rope.GetPosition(4).y, 3);
         Commands.Find("PulleyWeightA").transform.position += Vector3.up * 0.5f;
@@ -254,7 +254,7 @@ public class RulesLocToEffectsTests
     [InlineData("PulleyWeightA", 2, 2, false)]
     public void BoulderSoundsOnHardHitsOfListedTagsOrLayers(string other, float speed, float impulse, bool plays)
     {
-        var c = Level(3);
+        var c = ToLevel(3);
         c.Run($"contact Boulder {other} enter {speed} 0 {impulse}");
         Assert.Equal(plays, AudioController.IsPlaying("SFX_Boulder_Impact"));
     }
@@ -262,7 +262,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void EraserTutorialPausesUntilEraseModeThenShowsTheHandUntilItsEnd()
     {
-        var c = Level(4);
+        var c = ToLevel(4);
         Assert.Contains("LevelText: Level 5", Commands.Screen());
         c.Run(Line);
         c.Run("wait 1");
@@ -282,7 +282,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void TimedLevelSpawnsItsRockRunsItsEventAndCompletesItself()
     {
-        var c = Level(5);
+        var c = ToLevel(5);
         c.Run(Line);
         c.Run("wait 0.9");
         Assert.DoesNotContain(GameObject.all, g => g.name == "FallingRock" && g.activeInHierarchy);
@@ -351,7 +351,7 @@ public class RulesLocToEffectsTests
     [Fact]
     public void HintsAndPurchasesAreCountedInPlayerPrefs()
     {
-        var c = Level(1, () => { PlayerPrefs.SetInt("HintsUsed", 4); PlayerPrefs.SetInt("HintsAvailable", 1); PlayerPrefs.SetInt("PurchasesMade", 2); });
+        var c = ToLevel(1, () => { PlayerPrefs.SetInt("HintsUsed", 4); PlayerPrefs.SetInt("HintsAvailable", 1); PlayerPrefs.SetInt("PurchasesMade", 2); });
         Analytics.Sent.Clear();
         c.Run("tap BtnHint");
         Assert.Equal(5, PlayerPrefs.GetInt("HintsUsed"));

@@ -5,7 +5,7 @@ using System.Linq;
 using DWTD4;
 using UnityEngine;
 using Xunit;
-using static JobsStartToDieTests;
+using static Play;
 
 public class RulesStartToDieTests
 {
