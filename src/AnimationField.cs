@@ -1,3 +1,4 @@
+using Spine.Unity;
 using UnityEngine;
 
 // Retrieve all refs that you need in OnEnable, and unregister in OnDisable

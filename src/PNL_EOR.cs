@@ -1,5 +1,6 @@
 #pragma warning disable 0649 // 'field' is never assigned to, and will always have its default value
 using DWTD4;
+using Spine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
