@@ -136,7 +136,7 @@ NAME is an object's name or the end of its path (Parent/Child); active objects c
         Host.Step();
     }
 
-    /// <summary>The active screens, the open popup, every visible text, slider and button.</summary>
+    /// <summary>The active screens, the open popup, every visible text, slider and button, and App's overlay.</summary>
     public static string Screen()
     {
         var live = GameObject.all.Where(g => g && g.activeInHierarchy).ToList();
@@ -155,6 +155,8 @@ NAME is an object's name or the end of its path (Parent/Child); active objects c
                 sb.AppendLine($"  {Path(g.transform)} = {slider.value.ToString("0.##", Inv)}");
             if (g.GetComponent<Button>()) sb.AppendLine($"  [{g.name}]");
         }
+        foreach (var label in GUILayout.Drawn)
+            sb.AppendLine("  overlay: " + label.text.Replace("\n", " | "));
         return sb.ToString().TrimEnd();
     }
 }
