@@ -106,11 +106,7 @@ public static class EdUtils
     /// </summary>
     public static IEnumerator WaitForCondition(Func<bool> _condition, Action _onComplete)
     {
-        while (!_condition())
-        {
-            yield return null;
-        }
-        _onComplete?.Invoke();
+        return RepeatTilCondition(_condition, null, _onComplete);
     }
 
     /// <summary>

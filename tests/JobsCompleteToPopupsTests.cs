@@ -20,9 +20,6 @@ public class JobsCompleteToPopupsTests
     static Commands Go(string saved, string commands, Action more = null)
     {
         var c = Play.Start(() => { Save(saved); more?.Invoke(); });
-        // The switches start from the saved purchases, as on a first start, not from the last scene's
-        // values (the game keeps them in statics, which Play.Start does not reset).
-        EnableSwitch.Init();
         Run(c, commands);
         return c;
     }

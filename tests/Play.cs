@@ -31,6 +31,9 @@ public static class Play
         Errors.Clear();
         var commands = new Commands();
         commands.Start();
+        // The switches start from the saved purchases, as on a first start, not from the last scene's
+        // values (the game keeps them in statics, and EnableSwitch inits them only once a process).
+        EnableSwitch.Init();
         return commands;
     }
 
