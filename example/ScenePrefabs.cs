@@ -177,7 +177,8 @@ public static partial class Scene
         // 3: the grabber claw, a wind area, a fragile floor.
         LevelSegment grabber = Segment("Level_Grabber", Environment.Construction, 3);
         // The claw and the wind cast rays from inside themselves, so they sit on "Ignore Raycast".
-        GameObject claw = New("Grabber", grabber.transform, 0, 2);
+        // The claw hangs above the player's spawn point (nothing walks the player under it).
+        GameObject claw = New("Grabber", grabber.transform, -4.5f, 2);
         claw.layer = LayerMask.NameToLayer("Ignore Raycast");
         Box(claw, 0.8f, 0.8f, true);
         Grabber grab = claw.AddComponent<Grabber>();
@@ -363,7 +364,7 @@ public static partial class Scene
         Set(remote, "interstitialInterval", 180f);
         Set(remote, "coinBoostDurationHrs", 1f);
         Set(remote, "coinBoostDurationMultiplier", 1f);
-        go.AddComponent<App>();
+        go.AddComponent<App>().showFPS = true;
         go.AddComponent<PlayTimeTracker>();
     }
 

@@ -128,7 +128,6 @@ public static partial class Scene
         Btn("BtnFreeHintsClose", freeHints.transform, container.PopupCancelled);
 
         GameObject coinBoost = Window("CoinBoostPopup", LocIDs.None);
-        Counter<TimeField>("CoinBoostPopupTimer", coinBoost.transform).type = TimeField.DataField.CoinBoostTimer;
         Btn("BtnWatchCoinBoost", coinBoost.transform, popups.BtnCoinBoostAd, container.PopupConfirmed);
         Btn("BtnCoinBoostClose", coinBoost.transform, container.PopupCancelled);
 

@@ -147,10 +147,14 @@ public class JobsCompleteToPopupsTests
     public void Job14_Ads_InterstitialOnceTheIntervalHasPassed()
     {
         int shown = IronSource.Agent.InterstitialsShown;
-        Go("LastInterstitital=" + DateTime.Now.AddSeconds(-200), Level1);
+        var c = Go("LastInterstitital=" + DateTime.Now.AddSeconds(-200), Level1);
 
         Assert.Equal(shown + 1, IronSource.Agent.InterstitialsShown);
         Assert.Equal("Level 1", Text("LevelText"));
+        Assert.Equal(1, Volume("SFX")); // muted while it showed
+        Run(c, "key Escape;tap LevelButton#1;wait 2"); // its close restarted the interval
+        Assert.Equal(shown + 1, IronSource.Agent.InterstitialsShown);
+        Assert.Equal("Level 2", Text("LevelText"));
         Assert.Empty(Play.Errors);
     }
 
@@ -206,6 +210,16 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
+    public void Complete_RetryPlaysTheLevelAgainToANewWin()
+    {
+        var c = Go(null, Level1 + ";" + Line + ";wait 1;" + Win + ";tap BtnRetry;wait 2");
+        Assert.StartsWith("screens: HUD", Screens);
+        Run(c, Line + ";wait 1;" + Win);
+        Assert.Equal("screens: EOR, Nav, Currency", Screens);
+        Assert.Equal("Level 1 Completed!", Text("LevelCompleteText"));
+    }
+
+    [Fact]
     public void Complete_AdRewards_DoubleCoinsHeldUntilTheRatingEndsThenABonusStar()
     {
         var c = Go(null, Level1 + ";" + Line + ";" + Line2 + ";wait 0.5;contact Player Goal enter;wait 3;tap BtnDoubleCoins;wait 6");
@@ -223,7 +237,7 @@ public class JobsCompleteToPopupsTests
     [Fact]
     public void Complete_LastLevelOfABook_MovesToTheNextBook()
     {
-        var c = Go(SevenRated, Menu + ";tap SketchbookButton;wait 1;tap LevelButton#3;wait 2;" + Win);
+        var c = Go(SevenRated, Menu + ";tap SketchbookButton;wait 1;tap LevelButton#1;wait 2;" + Win);
         Assert.Equal("Level 8 Completed!", Text("LevelCompleteText"));
         Run(c, "tap BtnNextLevel;wait 0.2");
         Assert.StartsWith("screens: SketchbookSelect", Screens);
@@ -237,10 +251,10 @@ public class JobsCompleteToPopupsTests
     }
 
     [Theory]
-    [InlineData(SevenRated, "tap SketchbookButton;wait 1;tap LevelButton#3", true, "FppPopup", "FppShown=1,RateMeShown=0")]
+    [InlineData(SevenRated, "tap SketchbookButton;wait 1;tap LevelButton#1", true, "FppPopup", "FppShown=1,RateMeShown=0")]
     [InlineData(SevenRated + ",StarRating_0_7=3,SketchbookUnlockShown_1=1,FppShown=1", "tap SketchbookButton#1;wait 1;tap LevelButton", true, "MessagePopup", "RateMeShown=1")]
-    [InlineData(SevenRated, "tap SketchbookButton;wait 1;tap LevelButton#3", false, "", "FppShown=0")]
-    [InlineData("StarRating_0_0=3,StarRating_0_1=3,StarRating_0_2=3,StarRating_0_3=3,StarRating_0_4=3,StarRating_0_5=3", "tap SketchbookButton;wait 1;tap LevelButton#2", true, "", "FppShown=0,RateMeShown=0")]
+    [InlineData(SevenRated, "tap SketchbookButton;wait 1;tap LevelButton#1", false, "", "FppShown=0")]
+    [InlineData("StarRating_0_0=3,StarRating_0_1=3,StarRating_0_2=3,StarRating_0_3=3,StarRating_0_4=3,StarRating_0_5=3", "tap SketchbookButton;wait 1;tap LevelButton", true, "", "FppShown=0,RateMeShown=0")]
     public void Complete_StarterPackAndRateMePopupsAtTheirLevels(string saved, string open, bool adReady, string popup, string prefs)
     {
         try

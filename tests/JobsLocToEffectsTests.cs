@@ -95,7 +95,6 @@ public class JobsLocToEffectsTests
     public void Job21_FpsAndLogOverlayIsDrawn()
     {
         var c = Play.Start();
-        App.Inst.showFPS = true;
         Debug.LogWarning("careful");
         c.Run("wait 1");
         var drawn = GUILayout.Drawn;
@@ -126,7 +125,7 @@ public class JobsLocToEffectsTests
         c.Run("contact Player Spikes enter");
         Assert.Equal(1, PlayerPrefs.GetInt("Deaths"));
         Assert.Contains(Analytics.Sent, e => e.StartsWith("death total=1 play_time=0"));
-        Host.SetFocus(false);
+        c.Run("quit");
         Assert.InRange(double.Parse(PlayerPrefs.GetString("StoredGlobalPlayTime")), 0, 60);
         Assert.Empty(Play.Errors);
     }

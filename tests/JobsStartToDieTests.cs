@@ -51,13 +51,13 @@ public class JobsStartToDieTests
     [Fact]
     public void ChooseASketchbook()
     {
-        var c = Run(Play.Start(() => { for (int i = 0; i < 4; i++) PlayerPrefs.SetInt($"StarRating_0_{i}", 1); }), "tap BtnTapToPlay", "wait 1");
+        var c = Run(Play.Start(() => { for (int i = 0; i < 6; i++) PlayerPrefs.SetInt($"StarRating_0_{i}", 1); }), "tap BtnTapToPlay", "wait 1");
         Assert.Equal("1-8", Child("SketchbookButton#0", "Scale/LevelRange").GetComponent<Text>().text);
         Assert.False(Commands.Find("BtnUnlockNow").activeSelf);
 
         Run(c, "tap BtnNextBook", "wait 2");
         Assert.Equal(1, Game.Inst.CurrentSketchbookIndex);
-        Assert.Equal("4/9", Child("SketchbookButton#1", "Scale/StarsRequired").GetComponent<Text>().text);
+        Assert.Equal("6/9", Child("SketchbookButton#1", "Scale/StarsRequired").GetComponent<Text>().text);
         Assert.Equal("Locked", Play.Find<Animator>("SketchbookButton#1").CurrentState);
         Assert.True(Commands.Find("BtnUnlockNow").activeSelf);
         Run(c, "tap SketchbookButton#1", "wait 1"); // locked: stays
@@ -65,7 +65,7 @@ public class JobsStartToDieTests
 
         Run(c, "tap BtnPrevBook", "wait 1", "tap SketchbookButton#0", "wait 1");
         Assert.StartsWith("screens: LevelSelect", Commands.Screen());
-        Assert.Equal("5", Child("LevelButton#0", "Number").GetComponent<Text>().text); // the page of the first unplayed level
+        Assert.Equal("7", Child("LevelButton#0", "Number").GetComponent<Text>().text); // the page of the first unplayed level
         Assert.Empty(Play.Errors);
     }
 
@@ -73,16 +73,16 @@ public class JobsStartToDieTests
     public void ChooseALevel()
     {
         var c = ToLevels(() => PlayerPrefs.SetInt("StarRating_0_1", 2));
-        Assert.Equal(new[] { "1", "2", "3", "4" }, Numbers());
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6" }, Numbers());
         Assert.True(Child("LevelButton#1", "Star2").activeSelf);
         Assert.False(Child("LevelButton#1", "Star3").activeSelf);
         Assert.False(Commands.Find("BtnPageDown").activeSelf);
 
         Run(c, "tap BtnPageUp");
-        Assert.Equal(new[] { "5", "6", "7", "8" }, Numbers());
+        Assert.Equal(new[] { "7", "8" }, Numbers());
         Assert.False(Commands.Find("BtnPageUp").activeSelf);
 
-        Run(c, "tap LevelButton#2", "wait 2");
+        Run(c, "tap LevelButton#0", "wait 2");
         Assert.Equal("Level 7", Text("HUD/LevelText"));
         Assert.Equal(6, Game.Inst.CurrentLevelIndex);
         Assert.Empty(Play.Errors);

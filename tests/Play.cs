@@ -55,12 +55,12 @@ public static class Play
 
     public static Commands ToLevels(Action saved = null) => Run(Start(saved), Levels);
 
-    /// <summary>Plays level <paramref name="index"/> (0-based) of the first book, paging 4 a page, through the fade.</summary>
+    /// <summary>Plays level <paramref name="index"/> (0-based) of the first book, paging 6 a page, through the fade.</summary>
     public static Commands ToLevel(int index, Action saved = null)
     {
         var c = ToLevels(saved);
-        for (int page = 0; page < index / 4; page++) c.Run("tap BtnPageUp");
-        return Run(c, $"tap LevelButton#{index % 4}", "wait 2");
+        for (int page = 0; page < index / 6; page++) c.Run("tap BtnPageUp");
+        return Run(c, $"tap LevelButton#{index % 6}", "wait 2");
     }
 
     public static string Text(string name) => Find<Text>(name).text;

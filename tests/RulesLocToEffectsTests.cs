@@ -192,13 +192,11 @@ public class RulesLocToEffectsTests
     {
         var c = ToLevel(2);
         c.Run("draw -3.5,-1.9 -3,-1.9");
-        c.Run("wait 0.2");
-        Commands.Find("Player").transform.position = new Vector3(0, -1.6f, 0);
-        c.Run("wait 0.6");
+        for (int i = 0; i < 40 && Pos("Grabber").y >= -1f; i++) c.Run("wait 0.05"); // it hangs above the spawn point
         Assert.InRange(Pos("Grabber").y, -1.3f, -1f);
         c.Run("contact Grabber Player enter");
         Assert.Equal(1, PlayerPrefs.GetInt("Deaths"));
-        c.Run("wait 1");
+        for (int i = 0; i < 40 && Pos("Grabber").y < 1.99f; i++) c.Run("wait 0.05");
         Assert.Equal(2f, Pos("Grabber").y, 2);
     }
 
@@ -303,7 +301,6 @@ public class RulesLocToEffectsTests
     public void FpsIsAveragedPerIntervalAndColouredByThreshold(int fps, string shown, bool red)
     {
         var c = Play.Start();
-        App.Inst.showFPS = true;
         float step = Host.FixedStep;
         try
         {

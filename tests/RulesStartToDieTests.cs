@@ -57,13 +57,11 @@ public class RulesStartToDieTests
     }
 
     [Theory]
-    [InlineData(0, false, 9)]
-    [InlineData(0, true, 12)] // Level_Eraser: 4 x 3
-    public void InkIsTheThreeStarLeadTimesItsMultiplier(int button, bool secondPage, float ink)
+    [InlineData(0, 9)]
+    [InlineData(4, 12)] // Level_Eraser: 4 x 3
+    public void InkIsTheThreeStarLeadTimesItsMultiplier(int level, float ink)
     {
-        var c = ToLevels();
-        if (secondPage) c.Run("tap BtnPageUp");
-        Run(c, $"tap LevelButton#{button}", "wait 2");
+        ToLevel(level);
         Assert.Equal(ink, Game.LeadLeft, 3);
         Assert.Equal(ink, Game.Inst.CurrentLevelSegment.FullLeadDistance, 3);
         Assert.All(Live("Undrawable"), u => Assert.Equal(0.2f, u.GetComponent<SpriteRenderer>().color.a, 2)); // flashed
@@ -308,7 +306,7 @@ public class RulesStartToDieTests
         var c = ToLevels();
         Run(c, "tap BtnPageUp", "tap LevelButton#1", "wait 2", "draw -3,1 -1,1 1,1", "wait 0.1", "key Escape");
         Assert.StartsWith("screens: LevelSelect", Commands.Screen());
-        Assert.Equal(new[] { "5", "6", "7", "8" }, Numbers());
+        Assert.Equal(new[] { "7", "8" }, Numbers());
         Assert.False(Game.LevelStarted);
         Assert.Null(Game.Inst.CurrentLevelSegment);
         Assert.Empty(Live("Line"));

@@ -30,11 +30,12 @@ public class IronSource
     public bool isInterstitialReady() => interstitialLoaded;
     public void loadInterstitial() => interstitialLoaded = true;
 
-    // Only recorded: no interstitial events are raised.
+    // The blank interstitial opens and closes at once.
     public void showInterstitial()
     {
         InterstitialsShown++;
         interstitialLoaded = false;
+        IronSourceEvents.InterstitialPlayed();
     }
 
     // The position is src/'s IronSourceBannerPosition, which this assembly cannot name (src/ references it).
@@ -55,6 +56,12 @@ public static class IronSourceEvents
         Raise(onRewardedVideoAdOpenedEvent);
         Raise(onRewardedVideoAdRewardedEvent, new IronSourcePlacement());
         Raise(onRewardedVideoAdClosedEvent);
+    }
+
+    internal static void InterstitialPlayed()
+    {
+        Raise(onInterstitialAdOpenedEvent);
+        Raise(onInterstitialAdClosedEvent);
     }
 
     // Handlers of destroyed objects (left from a scene the host tore down) are skipped.

@@ -19,7 +19,10 @@ namespace UnityEngine
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        // Android, or the RuntimePlatform that UNITY_PLATFORM names (e.g. IPhonePlayer); settable by the host.
+        public static RuntimePlatform platform { get; set; } = PlatformFromEnvironment();
+        internal static RuntimePlatform PlatformFromEnvironment() =>
+            Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.Android;
         public static string identifier { get; set; } = "com.DefaultCompany.DWTD4";
         public static int targetFrameRate { get; set; } = -1;
 
@@ -37,8 +40,10 @@ namespace UnityEngine
             set { dataPath = value; }
         }
 
+        // As a phone closes an app: focus is lost before the PlayerPrefs are saved.
         public static void Quit()
         {
+            Host.SetFocus(false);
             PlayerPrefs.Save();
             Host.Quit = true;
         }

@@ -126,7 +126,7 @@ namespace UnityEngine
         public bool enabled
         {
             get => m_Enabled;
-            set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour mb) mb.EnabledChanged(); }
+            set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour mb) mb.EnabledChanged(); if (!value) Physics2D.EndContacts(); }
         }
         public bool isActiveAndEnabled => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
     }

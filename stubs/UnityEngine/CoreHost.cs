@@ -48,8 +48,8 @@ namespace UnityEngine
             for (int i = 0; i < frames && !Quit; i++) Step();
         }
 
-        // Destroys every GameObject at once and resets Time, Input, Screen, the platform,
-        // RemoteSettings and the PlayerPrefs cache (re-read from the file on next use).
+        // Destroys every GameObject at once and resets Time, Input, Screen and the platform (from the
+        // environment), RemoteSettings and the PlayerPrefs cache (re-read from the file on next use).
         public static void Reset()
         {
             foreach (var go in GameObject.all.ToArray())
@@ -60,8 +60,8 @@ namespace UnityEngine
             Quit = false;
             Time.Reset();
             Input.Reset();
-            Screen.width = 1080; Screen.height = 1920;
-            Application.platform = RuntimePlatform.Android;
+            Screen.FromEnvironment();
+            Application.platform = Application.PlatformFromEnvironment();
             RemoteSettings.Clear();
             PlayerPrefs.cache = null;
         }
@@ -97,7 +97,7 @@ namespace UnityEngine
         {
             bool now = go.activeInHierarchy;
             if (now == wasActive) return;
-            if (now) Wake(go); else Sleep(go);
+            if (now) Wake(go); else { Sleep(go); Physics2D.EndContacts(); }
         }
         static void Wake(GameObject go)
         {
@@ -140,6 +140,7 @@ namespace UnityEngine
                 c.destroyed = true;
             }
             else obj.destroyed = true;
+            Physics2D.EndContacts();
         }
         static void DestroyTree(GameObject go)
         {

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Time, Input, KeyCode and Screen (Unity is not available here);
 // the host advances Time and sets Input between frames.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -85,9 +86,18 @@ namespace UnityEngine
 
     public static class Screen
     {
-        // Settable by the host; a portrait phone by default.
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        // Settable by the host; a landscape phone (1920x1080) by default, or UNITY_SCREEN=WIDTHxHEIGHT.
+        public static int width { get; set; }
+        public static int height { get; set; }
+        static Screen() { FromEnvironment(); }
+
+        internal static void FromEnvironment()
+        {
+            width = 1920; height = 1080;
+            string[] size = (Environment.GetEnvironmentVariable("UNITY_SCREEN") ?? "").Split('x');
+            if (size.Length == 2 && int.TryParse(size[0], out int w) && int.TryParse(size[1], out int h)) { width = w; height = h; }
+        }
+
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             Screen.width = width;

@@ -63,6 +63,20 @@ namespace UnityEngine
 
         internal static bool Live(Collider2D c) => c != null && c.isActiveAndEnabled;
 
+        /// <summary>Ends the open contacts of the colliders that `ends` names (by default those disabled,
+        /// deactivated or destroyed), with the exit message to both sides, as Unity's callbacksOnDisable.</summary>
+        internal static void EndContacts(Predicate<Collider2D> ends = null)
+        {
+            ends ??= c => !Live(c);
+            foreach (var k in contacts.ToArray())
+                if (ends(k.a) || ends(k.b))
+                {
+                    contacts.Remove(k);
+                    Send(k, k.a, false);
+                    Send(k, k.b, false);
+                }
+        }
+
         /// <summary>
         /// Host side: reports that colliders a and b start (begin) or stop touching. relativeVelocity is
         /// b's velocity relative to a (a sees it as given, b negated); impulse is the contact's normal
@@ -72,7 +86,6 @@ namespace UnityEngine
         /// </summary>
         public static void ReportContact(Collider2D a, Collider2D b, bool begin, Vector2 relativeVelocity = default, float impulse = 0)
         {
-            contacts.RemoveAll(c => !Live(c.a) && !Live(c.b));
             var open = contacts.Find(c => (c.a == a && c.b == b) || (c.a == b && c.b == a));
             if (begin)
             {
@@ -87,8 +100,8 @@ namespace UnityEngine
                 contacts.Remove(open);
                 open.relativeVelocity = relativeVelocity;
                 open.impulse = impulse;
-                if (Live(a)) Send(open, a, false);
-                if (Live(b)) Send(open, b, false);
+                Send(open, a, false);
+                Send(open, b, false);
             }
         }
 

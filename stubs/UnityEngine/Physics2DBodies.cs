@@ -13,7 +13,8 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public RigidbodyType2D bodyType;
-        public bool simulated = true;
+        bool m_Simulated = true;
+        public bool simulated { get => m_Simulated; set { m_Simulated = value; if (!value) Physics2D.EndContacts(c => c.attachedRigidbody == this); } }
         public Vector2 velocity;
         public float angularVelocity;
         public float mass = 1;
@@ -107,7 +108,7 @@ namespace UnityEngine
             return n;
         }
 
-        List<Contact2D> OpenContacts() => Physics2D.contacts.FindAll(k => (k.a == this || k.b == this) && Physics2D.Live(k.a) && Physics2D.Live(k.b));
+        List<Contact2D> OpenContacts() => Physics2D.contacts.FindAll(k => k.a == this || k.b == this);
 
         /// <summary>
         /// Sweeps these bounds along direction and returns the colliders met, nearest first (not this
@@ -137,22 +138,12 @@ namespace UnityEngine
             return count;
         }
 
-        /// <summary>Each frame: OnTriggerStay2D for open trigger contacts; a contact whose other
-        /// collider was destroyed or disabled closes with an exit message, as Unity's callbacksOnDisable.</summary>
+        /// <summary>Each frame: OnTriggerStay2D for open trigger contacts.</summary>
         internal override void EngineUpdate()
         {
             foreach (var k in Physics2D.contacts.ToArray())
-            {
-                if (!Physics2D.Live(this)) return;
-                if (k.a != this && k.b != this) continue;
-                if (!Physics2D.Live(k.Other(this)))
-                {
-                    Physics2D.contacts.Remove(k);
-                    Physics2D.Send(k, this, false);
-                }
-                else if (k.trigger)
+                if (k.trigger && (k.a == this || k.b == this) && Physics2D.contacts.Contains(k))
                     Physics2D.Send(k, this, null);
-            }
         }
     }
 
