@@ -46,7 +46,7 @@ public class AdManager : MonoBehaviour
     private WaitForSeconds rewardDelay = new WaitForSeconds(0.2f);
 
     private static bool giveReward;
-    private static bool bannerShowing;
+    private static bool bannerShowing, bannerRequested;
     private static System.Action onRewardedAdSuccess;
     
     void Awake()
@@ -147,12 +147,13 @@ public class AdManager : MonoBehaviour
                 IronSource.Agent.loadBanner(IronSourceBannerSize.BANNER, IronSourceBannerPosition.BOTTOM);
             }
         }
-        // Stores the requested state whichever branch ran.
-        bannerShowing = shown;
+        // Stores the requested state, and whether a banner is now shown, whichever branch ran.
+        bannerRequested = shown;
+        bannerShowing = shown && (RemoteSync.BannerEnabled || Inst.debugForceBannerOn);
     }
     public static void UpdateBanner()
     {
-        SetBannerShown(bannerShowing);
+        SetBannerShown(bannerRequested);
     }
     public static void CheckForInterstitial()
     {

@@ -29,9 +29,9 @@ public class AnimationField : UiHookup<AnimationField.DataField, Animator, strin
 
     void OnDisable() {
         if (anim) {
+            UnRegisterDisplayField(this, anim, type);
             // Clearing anim lets the next OnEnable register again.
             anim = null;
-            UnRegisterDisplayField(this, type);
         }
     }
 

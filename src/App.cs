@@ -46,9 +46,9 @@ public class App : MonoBehaviour
     void UpdateFPS()
     {
         m_timeLeft -= Time.deltaTime;
-        // Sums the frame rate of each frame, scaled by timeScale. The average over the interval is
-        // this sum divided by the frame count.
-        m_accum += Time.timeScale / Time.deltaTime;
+        // Sums the real frame rate of each frame, so a zero timeScale adds no NaN. The average
+        // over the interval is this sum divided by the frame count.
+        m_accum += 1f / Time.unscaledDeltaTime;
         ++m_frames;
         if (m_timeLeft <= 0.0)
         {

@@ -31,34 +31,39 @@ public class ColourField : UiHookup<ColourField.DataField, Graphic, Color?> {
     public Shadow fieldShadow;
     public ParticleSystem fieldPfx;
 
+    private bool registered = false;
+
     void OnEnable() {
+        // Registers once, whether the reference was assigned manually or is found here.
+        if (registered) {
+            return;
+        }
+        registered = true;
         switch (fieldType) {
             case FieldType.Image:
             case FieldType.Text:
-                // Registration happens only when the reference was not assigned manually, so a
-                // field with a manual reference never registers.
                 if (!fieldGraphic) {
                     fieldGraphic = GetComponent<Graphic>();
-                    RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 }
+                RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 break;
             case FieldType.TextOutline:
                 if (!fieldOutline) {
                     fieldOutline = GetComponent<Outline>();
-                    RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 }
+                RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 break;
             case FieldType.TextShadow:
                 if (!fieldShadow) {
                     fieldShadow = GetComponent<Shadow>();
-                    RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 }
+                RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 break;
             case FieldType.Pfx:
                 if (!fieldPfx) {
                     fieldPfx = GetComponent<ParticleSystem>();
-                    RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 }
+                RegisterDisplayField(this, null, type); // Retrieve any refs that we need to, and register function
                 break;
             default:
                 break;
@@ -88,12 +93,12 @@ public class ColourField : UiHookup<ColourField.DataField, Graphic, Color?> {
     }
 
     public override void HideField() {
-        // Relies on fieldGraphic being set, even for outline, shadow or particle fields.
-        fieldGraphic.gameObject.SetActive(false);
+        // Outline, shadow and particle fields may have no graphic; they hide this object.
+        (fieldGraphic ? fieldGraphic.gameObject : gameObject).SetActive(false);
     }
 
     public override void ShowField() {
-        fieldGraphic.gameObject.SetActive(true);
+        (fieldGraphic ? fieldGraphic.gameObject : gameObject).SetActive(true);
     }
 
     private void OnDestroy() {

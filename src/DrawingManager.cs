@@ -201,10 +201,8 @@ public class DrawingManager : MonoBehaviour
             else
             {
                 FreezeMoving.freeze = true;
-                // With no ink left, this press cannot draw. FinishDrawing sets CanDraw back to
-                // true.
-                if (DWTD4.Game.LeadLeft <= 0)
-                    CanDraw = false;
+                // With no ink left, this press cannot draw. A press once ink is back can.
+                CanDraw = DWTD4.Game.LeadLeft > 0;
 
                 if (!EdUtils.IsPointerOverUI() && CanDraw)
                 {

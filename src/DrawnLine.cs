@@ -50,6 +50,8 @@ public class DrawnLine : PooledObject
 
 	private int lastUpdateFrame;
 
+	private Mesh particleMesh;
+
 	private void OnValidate()
 	{
 		if (editMode && lineRenderers != null && lineRenderers.Length > 0 && particleSystems != null && particleSystems.Length > 0)
@@ -173,12 +175,11 @@ public class DrawnLine : PooledObject
 
 		Vector2[] colliderPath = new Vector2[vertex_count * 2 + 1];
 
+		float angle = 0;
 		for (int i = 0; i < vertex_count; i++)
 		{
-			float angle = 0;
-
-			// The last vertex has no next point, so angle stays 0 and it is offset along the x
-			// axis instead.
+			// The last vertex has no next point, so it keeps the angle of the segment before it
+			// (0, an offset along the x axis, for a single vertex).
 			if (i < vertex_count - 1)
 			{
 				angle = Mathf.Atan2(_verts[i].y - _verts[i + 1].y, _verts[i].x - _verts[i + 1].x);
@@ -195,8 +196,8 @@ public class DrawnLine : PooledObject
 			}
 			else
 			{
-				colliderPath[i + vertex_count] = new Vector2(_verts[i].x - lineWidth / 2 * cos, _verts[i].y - lineWidth / 2 * sin);
-				colliderPath[vertex_count - 1 - i] = new Vector2(_verts[i].x + lineWidth / 2 * cos, _verts[i].y + lineWidth / 2 * sin);
+				colliderPath[i + vertex_count] = new Vector2(_verts[i].x + lineWidth / 2 * cos, _verts[i].y + lineWidth / 2 * sin);
+				colliderPath[vertex_count - 1 - i] = new Vector2(_verts[i].x - lineWidth / 2 * cos, _verts[i].y - lineWidth / 2 * sin);
 			}
 		}
 
@@ -241,7 +242,10 @@ public class DrawnLine : PooledObject
 				triangles[i * 6 + 5] = (colliderVerts.Length - 3) - i;
 			}
 
-			Mesh tmpMesh = new Mesh();
+			// The mesh of the previous update is no longer used.
+			if (particleMesh)
+				Destroy(particleMesh);
+			Mesh tmpMesh = particleMesh = new Mesh();
 			// The repeated closing point is dropped from the mesh vertices.
 			Vector3[] vertices = new Vector3[colliderVerts.Length - 1];
 			for (int i = 0; i < vertices.Length; i++)
@@ -306,9 +310,11 @@ public class DrawnLine : PooledObject
 			}
 		}
 
+		// One unit per segment, set afresh each update, so a reused or erased line doesn't add to
+		// its earlier mass.
 		if (DrawingManager.Inst.dynamicMass)
 			if (_verts.Count > 2)
-				rigidbody.mass = rigidbody.mass + (_verts.Count - 1);
+				rigidbody.mass = _verts.Count - 1;
 	}
 
 	void OnTriggerEnter2D(Collider2D collision)

@@ -9,15 +9,14 @@ public class GoalArea : MonoBehaviour
 
 	void OnTriggerEnter2D(Collider2D collision)
 	{
-		if (collision.tag == "Player")
+		if (collision.tag == "Player" && Game.LevelStarted)
 		{
 			LevelComplete();
 		}
 	}
 
 	/// <summary>
-	/// Clears LevelStarted first and turns this component off at the end so the goal completes only
-	/// once.
+	/// Clears LevelStarted first, so the goal completes only once until the level starts again.
 	/// </summary>
 	public void LevelComplete()
 	{

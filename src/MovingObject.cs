@@ -54,7 +54,7 @@ public class MovingObject : ResettableObject
     {
         if (movementIe != null)
         {
-            StopCoroutine(movementIe);
+            segment.StopCoroutine(movementIe);
             movementIe = null;
         }
 
@@ -82,7 +82,7 @@ public class MovingObject : ResettableObject
     public void Move(bool _backwards)
     {
         if (movementIe != null)
-            StopCoroutine(movementIe);
+            segment.StopCoroutine(movementIe);
 
         // Runs on the segment rather than this object, so the coroutine is not tied to this
         // component's own enabled state.
@@ -148,12 +148,17 @@ public class MovingObject : ResettableObject
             {
                 // Restarts from 0 after a full pass; if the pass ended early, it resumes from the
                 // last t reached.
-                StartCoroutine(movementIe = MovementCr(lastT >= 1 ? 0 : lastT, _backWards));
+                segment.StartCoroutine(movementIe = MovementCr(lastT >= 1 ? 0 : lastT, _backWards));
             }
             else
             {
                 IsMoving = false;
                 LastMovedTime = Time.time;
+                if (!string.IsNullOrEmpty(sfxLoop) && audioPlaying)
+                {
+                    AudioController.Stop(sfxLoop);
+                    audioPlaying = false;
+                }
                 if (_backWards)
                     onCompleteMoveBack?.Invoke();
                 else
@@ -167,6 +172,7 @@ public class MovingObject : ResettableObject
         if (!string.IsNullOrEmpty(sfxLoop) && audioPlaying)
         {
             AudioController.Stop(sfxLoop);
+            audioPlaying = false;
         }
     }
 

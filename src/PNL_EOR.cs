@@ -103,6 +103,7 @@ public class PNL_EOR : MonoBehaviour
         }
         // Checked every frame because ad availability and the jackpot state change while the
         // screen is open. In the editor the button shows even with no ad loaded.
+        adAvailable = IronSource.Agent.isRewardedVideoAvailable();
         bool coinsActive = CoinsEarned > 0 && !coinsMultiplied && !jackpotOverrideDoubleCoins && (adAvailable || Application.isEditor);
         if (doubleCoinsButton.activeSelf != coinsActive)
             doubleCoinsButton.SetActive(coinsActive);
@@ -195,6 +196,7 @@ public class PNL_EOR : MonoBehaviour
         // Steps run in order: stars, then coins, then the meter. Taps set skipStars, which the
         // later steps read to drop their waits.
         yield return StartCoroutine(ShowCoins(CoinsEarned - coinsShown));
+        coinsShown = CoinsEarned;
         yield return StartCoroutine(ShowJackpotBar());
 
         // Show remaining stars if skipping
@@ -272,9 +274,10 @@ public class PNL_EOR : MonoBehaviour
             jackpotSlider.value = Mathf.Lerp(prevValue, targetValue, t);
         }));
         // Effects play only on the transition to full. They do not play if the meter was already
-        // full when the screen opened.
+        // full when the screen opened, or became full earlier on this screen.
         if (!jackpotFull && JackpotStars == RemoteSync.JackpotStarsRequired)
         {
+            jackpotFull = true;
             AudioController.Play("UI_Jackpot_Available");
             jackpotSliderAnim.Play("Off", 0, 0);
             jackpotButtonAnim.EnableGameObjectAndPlay("On", this, 0, 0);

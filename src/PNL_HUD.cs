@@ -141,7 +141,7 @@ public class PNL_HUD : MonoBehaviour
         {
             if (currentStars == 1)
                 starMarkerAnim2.Play("Off");
-            else if (currentStars == 2)
+            if (currentStars < 3 && prevStars == 3)
                 starMarkerAnim3.Play("Off");
         }
         prevStars = currentStars;

@@ -77,7 +77,7 @@ public class PNL_Jackpot : MonoBehaviour
 
             // Shows the total after multiplying. OnDisable adds only the extra amount above
             // CoinsEarned, because CoinsEarned was already paid.
-            coinsWonText.text = (PNL_EOR.CoinsEarned * currentMulti.multiplier).ToString();
+            coinsWonText.text = ((int)(PNL_EOR.CoinsEarned * currentMulti.multiplier)).ToString();
 
             // Reset Jackpot
             PNL_EOR.Inst.ResetJackpot();

@@ -96,6 +96,7 @@ public class PNL_PencilSelect : MonoBehaviour
         //equip/equipped button
         bool isEquipped = Game.Inst.CurrentPencilIndex == currentIndex;
         equipButton.SetActive(!isEquipped && selectedPencil.Unlocked);
+        equippedButton.SetActive(isEquipped);
 
         //buy coins button
         bool availableForCoins = !selectedPencil.Unlocked && selectedPencil.coinCost > 0 && selectedPencil.adCost == 0;

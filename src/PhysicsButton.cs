@@ -65,7 +65,7 @@ public class PhysicsButton : ResettableObject
 		releaseCheckIe = EdUtils.WaitForCondition (() => ReadyToMove, new System.Action (() => {
 			int contactCount = collider.GetContacts (contacts);
 			for (int i = 0; i < contactCount; i++) {
-				if (contacts[i] && contacts[i].isActiveAndEnabled && ((contacts[i].tag == "Drawn")||(contacts[i].tag == "Player"))) {
+				if (contacts[i] && contacts[i].isActiveAndEnabled && effectedTags.Contains(contacts[i].tag)) {
 					return;
 				}
 			}

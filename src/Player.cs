@@ -55,14 +55,15 @@ public class Player : PooledObject
 
     private void Start()
     {
+        // Set in every level, as the pooled player is reused in the levels that follow.
+        // The first physics step can reach full speed: acceleration times the fixed step equals speed.
+        acceleration = speed / Time.fixedDeltaTime;
+        initScaleX = transform.localScale.x;
         if(Game.Inst.CurrentLevelSegment.staticLevel)
         {
             return;
         }
         rb.velocity = Vector2.right * speed;
-        // The first physics step can reach full speed: acceleration times deltaTime equals speed.
-        acceleration = speed / Time.deltaTime;
-        initScaleX = transform.localScale.x;
     }
 
     #region Init
@@ -323,8 +324,8 @@ public class Player : PooledObject
 
     public void ClearExcessBlood()
     {
-        // Keeps as many death sets as numSplatCasts, removing the oldest first.
-        while (splatSets.Count > numSplatCasts)
+        // Keeps as many death sets as maxSplatSets, removing the oldest first.
+        while (splatSets.Count > maxSplatSets)
         {
             for (int j = 0; j < splatSets[0].Count; j++)
             {

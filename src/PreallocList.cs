@@ -146,8 +146,10 @@ public class PreallocList<T> {
     //Add another element to the list, doubling the backing array when it is full.
     internal void Add(T element) {
         if (Count == array.Length){
-            Debug.LogError($"Prealloc list of {typeof(T)} resizing from {array.Length} to {array.Length * 2}");
-            System.Array.Resize(ref array, array.Length * 2);
+            // An empty backing array grows to one element, as doubling zero stays zero.
+            int size = Mathf.Max(1, array.Length * 2);
+            Debug.LogError($"Prealloc list of {typeof(T)} resizing from {array.Length} to {size}");
+            System.Array.Resize(ref array, size);
         }
         array[Count++] = element;
     }
@@ -167,9 +169,11 @@ public class PreallocList<T> {
 		}
 	}
 
-    //Append newTail's elements to this array, Count will increase if possible
+    //Append newTail's elements to this array, growing the backing array if they don't fit
 
 	internal void Append(PreallocList<T> newTail) {
+		if (Count + newTail.Count > array.Length)
+			System.Array.Resize(ref array, Mathf.Max(Count + newTail.Count, array.Length * 2));
 		int oldCount = Count;
         Count += newTail.Count;
 		for (int i = 0; i < newTail.Count; i++) {

@@ -87,14 +87,14 @@ public class Rope : MonoBehaviour
         #region move anchors:
         Vector2 anc1Wp = startJoint.anchor.Rotated(startJoint.attachedRigidbody.rotation);
         var point1 = startJoint.attachedRigidbody.position + anc1Wp;
-        Vector2 toAc1Wp = point1 - startJoint.connectedAnchor;
+        Vector2 toAc1Wp = point1 - ((Vector2)transform.position + startJoint.connectedAnchor);
         // Only the joint force along the rope line counts as tension; the side with more tension
         // pulls length from the other.
         float r1 = Vector3.Project(startJoint.reactionForce, toAc1Wp).magnitude;
 
         Vector2 anc2Wp = endJoint.anchor.Rotated(endJoint.attachedRigidbody.rotation);
         var point2 = endJoint.attachedRigidbody.position + anc2Wp;
-        Vector2 toAc2Wp = point2 - endJoint.connectedAnchor;
+        Vector2 toAc2Wp = point2 - ((Vector2)transform.position + endJoint.connectedAnchor);
         float r2 = Vector3.Project(endJoint.reactionForce, toAc2Wp).magnitude;
 
         float r = r1 - r2;

@@ -27,7 +27,9 @@ public class ShareScreenButton : MonoBehaviour
             File.Delete(screenShotPath);
         }
 
-        var bytes = ShareScreenSet.Inst.TakeScreenShot().EncodeToPNG();
+        var screenshot = ShareScreenSet.Inst.TakeScreenShot();
+        var bytes = screenshot.EncodeToPNG();
+        Destroy(screenshot);
         File.WriteAllBytes(screenShotPath, bytes);
 
         StartCoroutine(DelayedShare(screenShotPath, text));
@@ -46,7 +48,9 @@ public class ShareScreenButton : MonoBehaviour
                 File.Delete(screenShotPath);
             }
 
-            var bytes = ShareScreenSet.Inst.TakeScreenShot().EncodeToPNG();
+            var screenshot = ShareScreenSet.Inst.TakeScreenShot();
+            var bytes = screenshot.EncodeToPNG();
+            Destroy(screenshot);
             File.WriteAllBytes(screenShotPath, bytes);
 
             StartCoroutine(DelayedShare(screenShotPath, text));

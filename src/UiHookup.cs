@@ -52,10 +52,11 @@ public abstract class UiHookup<DataField, FieldType, DataType> : MonoBehaviour w
         registeredFields[type].Add(field);
     }
 
-    public static void UnRegisterDisplayField(UiHookup<DataField, FieldType, DataType> field, DataField type) {
-        // Only the update listener is removed; hide and show listeners and the registered field
-        // stay.
+    public static void UnRegisterDisplayField(UiHookup<DataField, FieldType, DataType> field, FieldType fieldType, DataField type) {
         GetUpdateEvent(type).RemoveListener(field.UpdateField);
+        GetHideEvent(type).RemoveListener(field.HideField);
+        GetShowEvent(type).RemoveListener(field.ShowField);
+        GetUiElement(type).Remove(fieldType);
     }
 
     public static void UpdateUiElement(DataField type, DataType value) {
@@ -64,9 +65,8 @@ public abstract class UiHookup<DataField, FieldType, DataType> : MonoBehaviour w
 
     static HashSet<FieldType> fieldSet;
     public static HashSet<FieldType> GetUiElement(DataField type) {
-        // Indexing throws KeyNotFoundException for a type nobody registered once the dictionary
-        // exists.
-        return registeredFields==null ? new HashSet<FieldType>() : registeredFields[type];
+        // A type nobody registered gets an empty set.
+        return registeredFields==null || !registeredFields.ContainsKey(type) ? new HashSet<FieldType>() : registeredFields[type];
     }
     public static void SendAction(DataField type, Action<FieldType> action) {
         if((fieldSet=GetUiElement(type))!=null) {

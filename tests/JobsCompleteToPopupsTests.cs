@@ -13,7 +13,7 @@ using static Play;
 public class JobsCompleteToPopupsTests
 {
     const string Line2 = "draw -3,1 -1,1.2 1,1.2 2.5,1";
-    const string Win = "contact Player Goal enter;wait 8";
+    const string Win = Line + ";wait 1;contact Player Goal enter;wait 8";
     const string SevenRated = "StarRating_0_0=3,StarRating_0_1=3,StarRating_0_2=3,StarRating_0_3=3,StarRating_0_4=3,StarRating_0_5=3,StarRating_0_6=3";
 
     /// <summary>A fresh scene from the saved prefs ("key=value,..."), then the commands (';' between).</summary>
@@ -54,7 +54,7 @@ public class JobsCompleteToPopupsTests
     [Fact]
     public void Job09_CompleteLevel_ShowsStarsAndCoinsAndSavesTheRating()
     {
-        Go(null, Level1 + ";" + Line + ";wait 1;" + Win);
+        Go(null, Level1 + ";" + Win);
 
         Assert.Equal("screens: EOR, Nav, Currency", Screens);
         Assert.Equal("Level 1 Completed!", Text("LevelCompleteText"));
@@ -198,7 +198,7 @@ public class JobsCompleteToPopupsTests
     [InlineData(1, Line, true, 3, 300)]          // (200 - 50) plus the boost's x1
     public void Complete_StarsFromInkAndCoinsOnlyForImprovement(int best, string lines, bool boost, int stars, int coins)
     {
-        Go("StarRating_0_0=" + best, Level1 + ";" + lines + ";wait 0.5;" + Win,
+        Go("StarRating_0_0=" + best, Level1 + ";" + lines + ";wait 0.5;contact Player Goal enter;wait 8",
             () => { if (boost) PlayerPrefs.SetString("CoinBoostStartTime", Ago(0.5)); });
 
         Assert.Equal(coins, PNL_EOR.CoinsEarned);
@@ -212,9 +212,9 @@ public class JobsCompleteToPopupsTests
     [Fact]
     public void Complete_RetryPlaysTheLevelAgainToANewWin()
     {
-        var c = Go(null, Level1 + ";" + Line + ";wait 1;" + Win + ";tap BtnRetry;wait 2");
+        var c = Go(null, Level1 + ";" + Win + ";tap BtnRetry;wait 2");
         Assert.StartsWith("screens: HUD", Screens);
-        Run(c, Line + ";wait 1;" + Win);
+        Run(c, Win);
         Assert.Equal("screens: EOR, Nav, Currency", Screens);
         Assert.Equal("Level 1 Completed!", Text("LevelCompleteText"));
     }
