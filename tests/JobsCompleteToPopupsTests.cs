@@ -210,9 +210,12 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Complete_RetryPlaysTheLevelAgainToANewWin()
+    public void Complete_TheGoalWinsOnce_RetryPlaysTheLevelAgainToANewWin()
     {
-        var c = Go(null, Level1 + ";" + Win + ";tap BtnRetry;wait 2");
+        var c = Go(null, Level1 + ";" + Win + ";contact Player Goal exit;contact Player Goal enter;wait 8");
+        Assert.Equal("+200", Text("CoinsEarnedText"));
+        Assert.True(On("BtnDoubleCoins"));
+        Run(c, "tap BtnRetry;wait 2");
         Assert.StartsWith("screens: HUD", Screens);
         Run(c, Win);
         Assert.Equal("screens: EOR, Nav, Currency", Screens);
@@ -404,7 +407,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Banner_ShownAfterTapToPlay_HiddenWhenRemoteSettingsTurnItOff()
+    public void Banner_ShownAfterTapToPlay_FollowsRemoteSettingsOffAndOn()
     {
         var c = Go(null, null);
         AdManager.SetBannerShown(false); // the banner state is static: start from none shown
@@ -414,6 +417,9 @@ public class JobsCompleteToPopupsTests
         RemoteSettings.Set("BannerEnabled", false);
         RemoteSettings.RaiseUpdated();
         Assert.False(IronSource.Agent.BannerShown);
+        RemoteSettings.Set("BannerEnabled", true);
+        RemoteSettings.RaiseUpdated();
+        Assert.True(IronSource.Agent.BannerShown);
         AdManager.SetBannerShown(false); // and leave none shown nor requested
     }
 

@@ -88,6 +88,9 @@ public class RulesLocToEffectsTests
         UiHookup<AnimationField.DataField, Animator, string>.UpdateUiElement(AnimationField.DataField.GestureTap, "Hold");
         Assert.Equal("Tap", anim.Triggers[0]);
         Assert.Single(anim.Triggers, "Hold");
+        UnityEngine.Object.Destroy(field.gameObject);
+        Host.Step();
+        Assert.Empty(UiHookup<AnimationField.DataField, Animator, string>.GetUiElement(AnimationField.DataField.GestureTap));
     }
 
     [Fact]
@@ -95,11 +98,20 @@ public class RulesLocToEffectsTests
     {
         Play.Start();
         var colour = Add<ColourField>("Tint", typeof(Image));
+        var manual = new GameObject("Manual");
+        manual.SetActive(false);
+        var target = new GameObject("Target", typeof(Image)).GetComponent<Image>();
+        manual.AddComponent<ColourField>().fieldGraphic = target;
+        manual.SetActive(true);
+        var outlined = new GameObject("Outlined", typeof(Outline));
+        outlined.SetActive(false);
+        outlined.AddComponent<ColourField>().fieldType = ColourField.FieldType.TextOutline;
+        outlined.SetActive(true);
         UiHookup<ColourField.DataField, Graphic, Color?>.UpdateUiElement(ColourField.DataField.Popup, Color.blue);
         Host.Step();
-        Assert.Equal(Color.blue, colour.GetComponent<Image>().color);
+        Assert.Equal((Color.blue, Color.blue, Color.blue), (colour.GetComponent<Image>().color, target.color, outlined.GetComponent<Outline>().effectColor));
         UiHookup<ColourField.DataField, Graphic, Color?>.HideUiElement(ColourField.DataField.Popup);
-        Assert.False(colour.gameObject.activeSelf);
+        Assert.False(colour.gameObject.activeSelf || target.gameObject.activeSelf || outlined.activeSelf);
 
         var a = new GameObject("A");
         var b = new GameObject("B");
@@ -125,6 +137,13 @@ public class RulesLocToEffectsTests
         float low = Pos("MovingPlatform").y;
         c.Run("wait 2");
         Assert.InRange(Pos("MovingPlatform").y, low - 0.05f, low + 0.05f);
+        var platform = Commands.Find("MovingPlatform");
+        platform.SetActive(false); // a pass ends while it is inactive
+        c.Run("wait 2");
+        platform.SetActive(true);
+        c.Run("wait 1");
+        Assert.InRange(platform.transform.position.y, low + 0.7f, low + 0.8f); // moved on all along
+        Assert.Empty(Play.Errors);
     }
 
     [Fact]
@@ -146,10 +165,19 @@ public class RulesLocToEffectsTests
     public void GateOpenedByTheTimedEventMovesBack()
     {
         var c = ToLevel(5);
+        Play.Find<MovingObject>("Gate").sfxLoop = "Obstacle_Gate_Lp";
         c.Run(Line);
-        c.Run("wait 3.2");
+        c.Run("wait 2.5");
+        Assert.True(AudioController.IsPlaying("Obstacle_Gate_Lp"));
+        c.Run("wait 0.7");
         Assert.Equal(0.5f, Pos("Gate").y, 2);
+        Assert.False(AudioController.IsPlaying("Obstacle_Gate_Lp")); // stopped with the gate
         c.Run("call Gate MoveBack");
+        c.Run("wait 1.1");
+        Assert.Equal(-1.5f, Pos("Gate").y, 2);
+        c.Run("call Gate Move");
+        c.Run("wait 0.25");
+        c.Run("call Gate MoveBack"); // turns back on the way
         c.Run("wait 1.1");
         Assert.Equal(-1.5f, Pos("Gate").y, 2);
     }
@@ -242,6 +270,18 @@ public class RulesLocToEffectsTests
         c.Run("wait 0.5");
         Assert.Equal((1f, 2f), (rope.GetPosition(0).y, rope.GetPosition(9).y));
         Assert.True(rope.GetPosition(4).y < 1.35f, "the middle hangs below the straight line (1.44)");
+    }
+
+    [Fact]
+    public void PulleyRopesKeepTheirLengthsWhileNothingPulls()
+    {
+        var c = ToLevel(3);
+        c.Run(Line);
+        Commands.Find("PulleyWeightA").transform.position += Vector3.up; // its rope hangs slack
+        c.Run("wait 1");
+        var rope = Play.Find<Rope>("Pulley");
+        Assert.True(rope.Simulate);
+        Assert.Equal((1.5f, 1.5f), (rope.startJoint.distance, rope.endJoint.distance));
     }
 
     [Theory]

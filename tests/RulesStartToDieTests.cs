@@ -286,6 +286,16 @@ public class RulesStartToDieTests
     }
 
     [Fact]
+    public void APlayerFirstMadeInAStaticLevelWalksInTheNext()
+    {
+        var c = ToLevels();
+        Commands.Find("Level_Basic").GetComponent<LevelSegment>().staticLevel = true;
+        Run(c, "tap LevelButton;wait 2", Line, "wait 1", "contact Player Goal enter;wait 8", "tap BtnNextLevel;wait 3", "draw -4,2.5 -2,2.5", "wait 0.5");
+        Assert.Equal("Level_Moving (Clone)", Game.Inst.CurrentLevelSegment.name);
+        Assert.Equal(Game.PlayerInstance.speed, Game.PlayerInstance.rb.velocity.x, 2);
+    }
+
+    [Fact]
     public void AKillerWithADeathSceneShowsItThenRestarts()
     {
         var c = ToLevel(3);
