@@ -55,7 +55,7 @@ public class Player : PooledObject
 
     private void Start()
     {
-        // Set in every level, as the pooled player is reused in the levels that follow.
+        // Set whatever the first level is, as the pooled player is reused in the levels that follow.
         // The first physics step can reach full speed: acceleration times the fixed step equals speed.
         acceleration = speed / Time.fixedDeltaTime;
         initScaleX = transform.localScale.x;
