@@ -189,16 +189,8 @@ public class DrawnLine : PooledObject
 			float cos = Mathf.Cos(angle);
 			float sin = Mathf.Sin(angle);
 
-			if (i < vertex_count - 1)
-			{
-				colliderPath[vertex_count - 1 - i] = new Vector2(_verts[i].x - lineWidth / 2 * cos, _verts[i].y - lineWidth / 2 * sin);
-				colliderPath[i + vertex_count] = new Vector2(_verts[i].x + lineWidth / 2 * cos, _verts[i].y + lineWidth / 2 * sin);
-			}
-			else
-			{
-				colliderPath[i + vertex_count] = new Vector2(_verts[i].x + lineWidth / 2 * cos, _verts[i].y + lineWidth / 2 * sin);
-				colliderPath[vertex_count - 1 - i] = new Vector2(_verts[i].x - lineWidth / 2 * cos, _verts[i].y - lineWidth / 2 * sin);
-			}
+			colliderPath[vertex_count - 1 - i] = new Vector2(_verts[i].x - lineWidth / 2 * cos, _verts[i].y - lineWidth / 2 * sin);
+			colliderPath[i + vertex_count] = new Vector2(_verts[i].x + lineWidth / 2 * cos, _verts[i].y + lineWidth / 2 * sin);
 		}
 
 		colliderPath[vertex_count * 2] = colliderPath[0];

@@ -114,11 +114,7 @@ public class MovingObject : ResettableObject
                 {
                     if (hits[i].collider.tag == "Drawn")
                     {
-                        if (!string.IsNullOrEmpty(sfxLoop) && audioPlaying)
-                        {
-                            AudioController.Stop(sfxLoop);
-                            audioPlaying = false;
-                        }
+                        StopLoopSound();
                         // The bump sound plays only on the first blocked step, not every frame
                         // while blocked.
                         if (!blocked && !string.IsNullOrEmpty(sfxBump))
@@ -154,11 +150,7 @@ public class MovingObject : ResettableObject
             {
                 IsMoving = false;
                 LastMovedTime = Time.time;
-                if (!string.IsNullOrEmpty(sfxLoop) && audioPlaying)
-                {
-                    AudioController.Stop(sfxLoop);
-                    audioPlaying = false;
-                }
+                StopLoopSound();
                 if (_backWards)
                     onCompleteMoveBack?.Invoke();
                 else
@@ -168,6 +160,11 @@ public class MovingObject : ResettableObject
     }
 
     private void OnDisable()
+    {
+        StopLoopSound();
+    }
+
+    private void StopLoopSound()
     {
         if (!string.IsNullOrEmpty(sfxLoop) && audioPlaying)
         {
