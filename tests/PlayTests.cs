@@ -1,4 +1,4 @@
-// Jobs 1-8 (start, sketchbook, level, play, draw, erase, hints, die and retry): one test a job on the
+// Start, sketchbook, level, play, draw, erase, hints, die and retry: one test each on the
 // example's scene, through the typed commands a player would give.
 using System.Linq;
 using DWTD4;
@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-public class JobsStartToDieTests
+public class PlayTests
 {
     static GameObject Child(string name, string path)
     {

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 9-16 (complete a level ... popups and navigation), then the rules they rest on.</summary>
-public class JobsCompleteToPopupsTests
+/// <summary>Complete a level, jackpot, pencils, store, offers, ads, settings, popups and navigation: one test each, then the rules they rest on.</summary>
+public class RewardsAndMenusTests
 {
     const string Line2 = "draw -3,1 -1,1.2 1,1.2 2.5,1";
     const string Win = Line + ";wait 1;contact Player Goal enter;wait 8";
@@ -49,10 +49,10 @@ public class JobsCompleteToPopupsTests
     static string Popup => Line0(1).Substring("popup:".Length).Trim();
     static string Ago(double hours) => DateTime.Now.AddHours(-hours).ToString();
 
-    // ---------------------------------------------------------------- one test a job
+    // ---------------------------------------------------------------- one test each
 
     [Fact]
-    public void Job09_CompleteLevel_ShowsStarsAndCoinsAndSavesTheRating()
+    public void CompleteLevel_ShowsStarsAndCoinsAndSavesTheRating()
     {
         Go(null, Level1 + ";" + Win);
 
@@ -68,7 +68,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Job10_JackpotWheel_SpinMultipliesTheCoinsPaidOnceOnClose()
+    public void JackpotWheel_SpinMultipliesTheCoinsPaidOnceOnClose()
     {
         var c = Go("JackpotStars=14", Level1 + ";" + Win + ";tap BtnJackpot");
         Assert.Equal("screens: EOR, Nav, Currency, Jackpot", Screens);
@@ -89,7 +89,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Job11_Pencils_SortedBuyWithCoinsThenEquip()
+    public void Pencils_SortedBuyWithCoinsThenEquip()
     {
         var c = Go("TotalCoins=600", Menu + ";tap BtnPencils;wait 1");
         string[] names = Commands.Screen().Split('\n').Where(l => l.Contains("/Name: ")).Select(l => l.Split(": ")[1].Trim()).ToArray();
@@ -107,7 +107,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Job12_Store_ShowsRemoteQuantityDeclinesThenAwardsAPaidPack()
+    public void Store_ShowsRemoteQuantityDeclinesThenAwardsAPaidPack()
     {
         var c = Go(null, Menu + ";tap BtnStore", () => RemoteSettings.Set("dw4coins2_qty", 1500));
         Assert.Equal("$0.99", Text("BtnBuyCoinPack2/Price"));
@@ -126,7 +126,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Job13_TimedOffers_StarterPackCountdownAndCoinBoostForAnAd()
+    public void TimedOffers_StarterPackCountdownAndCoinBoostForAnAd()
     {
         var c = Go(null, Menu);
         Assert.StartsWith("47:59:", Text("FppTimer"));
@@ -144,7 +144,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Job14_Ads_InterstitialOnceTheIntervalHasPassed()
+    public void Ads_InterstitialOnceTheIntervalHasPassed()
     {
         int shown = IronSource.Agent.InterstitialsShown;
         var c = Go("LastInterstitital=" + DateTime.Now.AddSeconds(-200), Level1);
@@ -159,7 +159,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Job15_Settings_TogglesSoundAndMusicSavedAndApplied()
+    public void Settings_TogglesSoundAndMusicSavedAndApplied()
     {
         var c = Go(null, Menu + ";tap BtnSettings;tap BtnSound");
         AssertPrefs("SoundMuted=1,MusicMuted=0");
@@ -176,7 +176,7 @@ public class JobsCompleteToPopupsTests
     }
 
     [Fact]
-    public void Job16_Popups_EscapeAsksToQuitAndQuitEndsTheGame()
+    public void Popups_EscapeAsksToQuitAndQuitEndsTheGame()
     {
         var c = Go(null, "key Escape");
         Assert.Equal("QuitPopup", Popup);
@@ -187,7 +187,7 @@ public class JobsCompleteToPopupsTests
         Assert.Empty(Play.Errors);
     }
 
-    // ---------------------------------------------------------------- job 9: complete a level
+    // ---------------------------------------------------------------- complete a level
 
     [Theory]
     [InlineData(0, Line, false, 3, 200)]
@@ -271,7 +271,7 @@ public class JobsCompleteToPopupsTests
         AssertPrefs(prefs);
     }
 
-    // ---------------------------------------------------------------- job 10: jackpot wheel
+    // ---------------------------------------------------------------- jackpot wheel
 
     [Fact]
     public void Jackpot_WeightedPick_AndARespinLeavesOutTheFirstEntry()
@@ -312,7 +312,7 @@ public class JobsCompleteToPopupsTests
         Assert.DoesNotContain("Jackpot", Screens);
     }
 
-    // ---------------------------------------------------------------- job 11: pencils
+    // ---------------------------------------------------------------- pencils
 
     [Fact]
     public void Pencil_TooFewCoins_OpensTheStoreAndUnlocksNothing()
@@ -335,7 +335,7 @@ public class JobsCompleteToPopupsTests
         AssertPrefs("AdsWatchedPink_Pen=3,UnlockedPink_Pen=1,AtLeastOneBought=1");
     }
 
-    // ---------------------------------------------------------------- job 12: store and purchases
+    // ---------------------------------------------------------------- store and purchases
 
     const string Hud = Level1 + ";tap BtnHint";
     [Theory]
@@ -375,7 +375,7 @@ public class JobsCompleteToPopupsTests
         Assert.Equal(!restores, On("BtnRestorePurchases"));
     }
 
-    // ---------------------------------------------------------------- job 13: timed offers
+    // ---------------------------------------------------------------- timed offers
 
     [Theory]
     [InlineData(49, "47:59:", true)]  // ran out: restarts
@@ -390,7 +390,7 @@ public class JobsCompleteToPopupsTests
         Assert.True(On("BtnFpp"));
     }
 
-    // ---------------------------------------------------------------- job 14: ads
+    // ---------------------------------------------------------------- ads
 
     [Theory]
     [InlineData(100, false)] // interval not passed
@@ -483,7 +483,7 @@ public class JobsCompleteToPopupsTests
         Assert.False(Commands.Find("Popups").activeSelf);
     }
 
-    // ---------------------------------------------------------------- job 16: popups and navigation
+    // ---------------------------------------------------------------- popups and navigation
 
     [Fact]
     public void Popups_OneAtATimeTheRestQueued()

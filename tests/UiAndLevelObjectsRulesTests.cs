@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>The rules and branches jobs 17-23 rest on.</summary>
-public class RulesLocToEffectsTests
+/// <summary>The rules and branches of the UI fields, level objects, sharing, analytics and effects.</summary>
+public class UiAndLevelObjectsRulesTests
 {
     static Vector3 Pos(string name) => Commands.Find(name).transform.position;
 
@@ -19,7 +19,7 @@ public class RulesLocToEffectsTests
         return go.AddComponent<T>();
     }
 
-    // ---------------------------------------------------------------- 17 localisation
+    // ---------------------------------------------------------------- localisation
 
     [Fact]
     public void TestLocAlternatesATableLineAndAPassThroughText()
@@ -49,7 +49,7 @@ public class RulesLocToEffectsTests
         Assert.Equal(((LocIDs)62).ToString(), field.GetComponent<Text>().text);
     }
 
-    // ---------------------------------------------------------------- 18 UI data fields
+    // ---------------------------------------------------------------- UI data fields
 
     [Theory]
     [InlineData(1500000, "1.50M")]
@@ -125,7 +125,7 @@ public class RulesLocToEffectsTests
         Assert.False(a.activeSelf || b.activeSelf);
     }
 
-    // ---------------------------------------------------------------- 19 level objects
+    // ---------------------------------------------------------------- level objects
 
     [Fact]
     public void MovingPlatformLoopsFromItsStart()
@@ -333,7 +333,7 @@ public class RulesLocToEffectsTests
         Assert.Contains("LevelCompleteText: Level 6 Completed!", Commands.Screen());
     }
 
-    // ---------------------------------------------------------------- 21 FPS and log overlay
+    // ---------------------------------------------------------------- FPS and log overlay
 
     [Theory]
     [InlineData(5, "5.00 FPS", true)]
@@ -374,7 +374,7 @@ public class RulesLocToEffectsTests
         Assert.All(exception.Skip(1), l => Assert.Contains("Throw", l));
     }
 
-    // ---------------------------------------------------------------- 22 analytics and play time
+    // ---------------------------------------------------------------- analytics and play time
 
     [Fact]
     public void FirstInteractionIsSentOnlyOnce()
@@ -412,7 +412,7 @@ public class RulesLocToEffectsTests
         Assert.InRange(PlayTimeTracker.GlobalPlayTime.TotalSeconds, 100, 101);
     }
 
-    // ---------------------------------------------------------------- 23 effects and camera
+    // ---------------------------------------------------------------- effects and camera
 
     [Theory]
     [InlineData(false)]

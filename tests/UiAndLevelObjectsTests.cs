@@ -9,11 +9,11 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 17-23, one short test each, played from the example's scene.</summary>
-public class JobsLocToEffectsTests
+/// <summary>Labels, UI fields, level objects, sharing, FPS, analytics and effects: one short test each, played from the example's scene.</summary>
+public class UiAndLevelObjectsTests
 {
     [Fact]
-    public void Job17_LabelsAndPencilNamesComeFromTheTable()
+    public void LabelsAndPencilNamesComeFromTheTable()
     {
         var c = Play.Start();
         c.Run("tap BtnTapToPlay");
@@ -31,7 +31,7 @@ public class JobsLocToEffectsTests
     }
 
     [Fact]
-    public void Job18_CountersTimersAndFieldsShowTheirValues()
+    public void CountersTimersAndFieldsShowTheirValues()
     {
         var c = Play.Start(() => PlayerPrefs.SetInt("TotalCoins", 25000));
         c.Run("tap BtnTapToPlay");
@@ -51,7 +51,7 @@ public class JobsLocToEffectsTests
     }
 
     [Fact]
-    public void Job19_MovingLevelPlatformMovesAndButtonOpensTrapDoor()
+    public void MovingLevelPlatformMovesAndButtonOpensTrapDoor()
     {
         var c = ToLevel(1);
         Assert.Contains("LevelText: Level 2", Commands.Screen());
@@ -67,7 +67,7 @@ public class JobsLocToEffectsTests
     }
 
     [Fact]
-    public void Job20_ShareWritesASquareScreenshotAndSharesIt()
+    public void ShareWritesASquareScreenshotAndSharesIt()
     {
         var c = ToLevel(0);
         c.Run(Line);
@@ -92,7 +92,7 @@ public class JobsLocToEffectsTests
     }
 
     [Fact]
-    public void Job21_FpsAndLogOverlayIsDrawn()
+    public void FpsAndLogOverlayIsDrawn()
     {
         var c = Play.Start();
         Debug.LogWarning("careful");
@@ -104,7 +104,7 @@ public class JobsLocToEffectsTests
     }
 
     [Fact]
-    public void Job22_EventsAndCountsAreSentAndKept()
+    public void EventsAndCountsAreSentAndKept()
     {
         var c = Play.Start();
         GameAnalytics.Sent.Clear();
@@ -131,7 +131,7 @@ public class JobsLocToEffectsTests
     }
 
     [Fact]
-    public void Job23_DeathEffectGoesBackToThePoolWhenDone()
+    public void DeathEffectGoesBackToThePoolWhenDone()
     {
         var c = ToLevel(0);
         c.Run(Line);

@@ -1,4 +1,4 @@
-// The rules jobs 1-8 rest on: star totals and unlocks, pencil order, ink and star markers, strokes,
+// The rules playing rests on: star totals and unlocks, pencil order, ink and star markers, strokes,
 // rejection, erasing, PreallocList edits, level pages, hints, deaths and restarts.
 using System;
 using System.Linq;
@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-public class RulesStartToDieTests
+public class PlayRulesTests
 {
     static void Rate(int book, string ratings)
     {
