@@ -35,8 +35,8 @@ public class AnimationField : UiHookup<AnimationField.DataField, Animator, strin
         }
     }
 
-    public override void UpdateField(string s) {
-        anim.SetTrigger(s);
+    public override void UpdateField(string trigger) {
+        anim.SetTrigger(trigger);
     }
 
     public override void HideField() {

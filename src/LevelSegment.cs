@@ -309,16 +309,16 @@ public class LevelSegment : MonoBehaviour {
         for (int i = 0; i < objectSpawns.Length; i++)
         {
             // Copied per iteration so each delayed lambda captures its own index.
-            int next = i;
-            StartCoroutine(EdUtils.Delay(objectSpawns[next].delay,
-            () => { Pooling.Spawn(objectSpawns[next].prefab, transform, objectSpawns[next].position); }));
+            int index = i;
+            StartCoroutine(EdUtils.Delay(objectSpawns[index].delay,
+            () => { Pooling.Spawn(objectSpawns[index].prefab, transform, objectSpawns[index].position); }));
         }
 
 		for (int i = 0; i < events.Length; i++)
 		{
-			int next = i;
-			StartCoroutine(EdUtils.Delay(events[next].delay,
-			() => { events[next].unityEvent.Invoke(); }));
+			int index = i;
+			StartCoroutine(EdUtils.Delay(events[index].delay,
+			() => { events[index].unityEvent.Invoke(); }));
 		}
 
 		if (!float.IsInfinity(completionTime))
@@ -391,7 +391,7 @@ public class LevelSegment : MonoBehaviour {
 			},
             () =>
             {
-                // Cleared before the fade so the next loop spawns a fresh pencil while this one
+                // Cleared before the fade so the index loop spawns a fresh pencil while this one
                 // fades.
                 Pencil outgoingPencil = hintPencilInstance;
                 hintPencilInstance = null;

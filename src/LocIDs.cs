@@ -70,7 +70,7 @@ public enum LocIDs
     Unicorn,
     UseHint,
     /// <summary>
-    /// HintPrompt is 60; 61 to 135 are unused.
+    /// HintPrompt is 61; 62 to 135 are unused.
     /// </summary>
     HintPrompt,
     /// <summary>

@@ -90,7 +90,7 @@ public class MovingObject : ResettableObject
     }
 
 
-    private IEnumerator MovementCr(float _initCurvePos, bool _backWards)
+    private IEnumerator MovementCr(float _initCurvePos, bool _backwards)
     {
         IsMoving = true;
 
@@ -144,19 +144,19 @@ public class MovingObject : ResettableObject
             {
                 // Restarts from 0 after a full pass; if the pass ended early, it resumes from the
                 // last t reached.
-                segment.StartCoroutine(movementIe = MovementCr(lastT >= 1 ? 0 : lastT, _backWards));
+                segment.StartCoroutine(movementIe = MovementCr(lastT >= 1 ? 0 : lastT, _backwards));
             }
             else
             {
                 IsMoving = false;
                 LastMovedTime = Time.time;
                 StopLoopSound();
-                if (_backWards)
+                if (_backwards)
                     onCompleteMoveBack?.Invoke();
                 else
                     onCompleteMove?.Invoke();
             }
-        }, _backWards, false, _initCurvePos);
+        }, _backwards, false, _initCurvePos);
     }
 
     private void OnDisable()

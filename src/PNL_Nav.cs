@@ -93,9 +93,9 @@ public class PNL_Nav : MonoBehaviour
         // Switches the pencil button animation between the notification and idle states alongside
         // the notification objects.
         EdUtils.PlayWhenEnabled(pencilsButtonAnim,notify?"Notification":"OnIdle",this);
-        foreach (GameObject obj in pencilsNotificationObjects)
+        foreach (GameObject notificationObject in pencilsNotificationObjects)
         {
-            obj.SetActive(notify);
+            notificationObject.SetActive(notify);
         }
     }
 }

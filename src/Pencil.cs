@@ -88,13 +88,13 @@ public class Pencil : PooledObject
             transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Lerp(animationAngleMin, animationAngleMax, rotationCurve.Evaluate(Time.time % animationLength / animationLength)));
         }
         // The live pencil counts as visible only when it is active and not fully faded out.
-        bool isPencilVisual = 
+        bool isPencilVisible = 
             (DrawingManager.Inst.PencilInstance.gameObject.activeSelf
             && DrawingManager.Inst.PencilInstance.spriteRenderer.color.a > 0);
         // The hint pencil hides while the live pencil is active and reappears once it is not, and
         // only writes when the state needs to change.
         if (isHintPencil && DrawingManager.Inst.PencilInstance
-            && isPencilVisual == spriteRenderer.enabled)
+            && isPencilVisible == spriteRenderer.enabled)
         {
             spriteRenderer.enabled = !DrawingManager.Inst.PencilInstance.gameObject.activeSelf;
         }

@@ -8,27 +8,27 @@ using UnityEngine.UI;
 public class TextField : UiHookup<TextField.DataField, UILocLabelText, LocIDs> {
     public enum DataField { TotalStars};
     public DataField type;
-    private UILocLabelText uiLoctextlabel;
+    private UILocLabelText uiLocTextLabel;
     public static void InitValues() {
     }
     private void OnEnable() {
-        if (!uiLoctextlabel) {
-            uiLoctextlabel = GetComponent<UILocLabelText>();
-            RegisterDisplayField(this, uiLoctextlabel, type);
+        if (!uiLocTextLabel) {
+            uiLocTextLabel = GetComponent<UILocLabelText>();
+            RegisterDisplayField(this, uiLocTextLabel, type);
         }
     }
 
     public override void UpdateField(LocIDs _locId) {
        // BLANK leaves the current label unchanged rather than clearing it.
        if(_locId!=LocIDs.BLANK)
-            uiLoctextlabel.SetCSVLineNo((int)_locId);
+            uiLocTextLabel.SetCSVLineNo((int)_locId);
     }
 
     public override void HideField() {
-        uiLoctextlabel.gameObject.SetActive(false);
+        uiLocTextLabel.gameObject.SetActive(false);
     }
 
     public override void ShowField() {
-        uiLoctextlabel.gameObject.SetActive(true);
+        uiLocTextLabel.gameObject.SetActive(true);
     }
 }

@@ -18,8 +18,8 @@ public class TextFieldNoLoc : UiHookup<TextField.DataField, Text, string> {
         }
     }
 
-    public override void UpdateField(string _string) {
-        uiText.text = _string;
+    public override void UpdateField(string text) {
+        uiText.text = text;
     }
 
     public override void HideField() {

@@ -8,36 +8,36 @@ using UnityEngine.UI;
 public class TimeField : UiHookup<TimeField.DataField, Text, TimeSpan> {
     public enum DataField { FppTimer, CoinBoostTimer };
     public DataField type;
-    private Text text;
+    private Text fieldText;
    
     public static void InitValues() {
     }
     private void OnEnable() {
-        if (!text) {
-            text = GetComponent<Text>();
-            RegisterDisplayField(this, text, type);
+        if (!fieldText) {
+            fieldText = GetComponent<Text>();
+            RegisterDisplayField(this, fieldText, type);
         }
     }
     
     public override void UpdateField(TimeSpan time) {
         // TotalHours is not capped at 24, so 26 hours shows as "26:...", not as days.
         if ((int)time.TotalHours > 0) {
-            text.text=string.Format("{0}:{1:D2}:{2:D2}", (int)time.TotalHours, time.Minutes, time.Seconds);
+            fieldText.text=string.Format("{0}:{1:D2}:{2:D2}", (int)time.TotalHours, time.Minutes, time.Seconds);
             return;
         }
         if ((int)time.TotalMinutes > 0) {
-            text.text = string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds);
+            fieldText.text = string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds);
             return;
         }
         // Below one minute only the seconds show, without padding.
-        text.text = time.Seconds.ToString();
+        fieldText.text = time.Seconds.ToString();
     }
 
     public override void HideField() {
-        text.gameObject.SetActive(false);
+        fieldText.gameObject.SetActive(false);
     }
 
     public override void ShowField() {
-        text.gameObject.SetActive(true);
+        fieldText.gameObject.SetActive(true);
     }
 }

@@ -25,14 +25,14 @@ public class UI_SketchbookButton : MonoBehaviour
     public void SetFields(int index)
     {
         SketchbookDefinition sketchbook = Game.Inst.sketchbookDefinitions[index];
-        int startLevelCode = 0;
+        int startLevel = 0;
         // Level numbers run on across chapters, so this chapter starts after every level of the
-        // chapters before it. With earlier chapters of 10 and 12 levels, index 2 starts at code
-        // 22.
-        for (int i = 0; i < index; i++) { startLevelCode += Game.Inst.sketchbookDefinitions[i].levelSegments.Count; }
+        // chapters before it. With earlier chapters of 10 and 12 levels, index 2 starts after
+        // level 22.
+        for (int i = 0; i < index; i++) { startLevel += Game.Inst.sketchbookDefinitions[i].levelSegments.Count; }
         chapterImage.sprite = sketchbook.sprite;
-        // Shown as a 1-based inclusive range. Start code 22 with 15 levels reads "23-37".
-        for (int i = 0; i < levelTexts.Length; i++) { levelTexts[i].text = $"{startLevelCode + 1}-{startLevelCode + sketchbook.levelSegments.Count}"; }
+        // Shown as a 1-based inclusive range. Start level 22 with 15 levels reads "23-37".
+        for (int i = 0; i < levelTexts.Length; i++) { levelTexts[i].text = $"{startLevel + 1}-{startLevel + sketchbook.levelSegments.Count}"; }
         // Each level is worth at most three stars, so 15 levels give a maximum of 45.
         starsEarnedText.text = $"{sketchbook.StarsEarned}/{sketchbook.levelSegments.Count * 3}";
         starsRequredText.text = $"{Game.TotalStars}/{sketchbook.starsRequired}";

@@ -26,21 +26,21 @@ public abstract class UiHookup<DataField, FieldType, DataType> : MonoBehaviour w
     public abstract void UpdateField(DataType value);
     public abstract void HideField();
     public abstract void ShowField();
-    static UpdateEvent<DataType> ue;
-    static UnityEvent he;
-    static UnityEvent se;
-    public static void RegisterDisplayField(UiHookup<DataField, FieldType, DataType> dataField, FieldType field, DataField type) {
-        ue=GetUpdateEvent(type);
-        ue.AddListener(dataField.UpdateField);
+    static UpdateEvent<DataType> updateEvent;
+    static UnityEvent hideEvent;
+    static UnityEvent showEvent;
+    public static void RegisterDisplayField(UiHookup<DataField, FieldType, DataType> field, FieldType fieldType, DataField type) {
+        updateEvent=GetUpdateEvent(type);
+        updateEvent.AddListener(field.UpdateField);
         // A bool default of false is still pushed, so switches start in a known state before any
         // update arrives.
-        if (ue.currentValue!=null||type is bool) {
-            dataField.UpdateField(ue.currentValue);
+        if (updateEvent.currentValue!=null||type is bool) {
+            field.UpdateField(updateEvent.currentValue);
         }
-        he = GetHideEvent(type);
-        he.AddListener(dataField.HideField);
-        se = GetShowEvent(type);
-        se.AddListener(dataField.ShowField);
+        hideEvent = GetHideEvent(type);
+        hideEvent.AddListener(field.HideField);
+        showEvent = GetShowEvent(type);
+        showEvent.AddListener(field.ShowField);
         if (registeredFields == null) {
             registeredFields = new Dictionary<DataField, HashSet<FieldType>>();
         }
@@ -49,7 +49,7 @@ public abstract class UiHookup<DataField, FieldType, DataType> : MonoBehaviour w
         }
         // Fields are kept in a set, so registering the same field twice stores it once, but its
         // listeners are still added twice.
-        registeredFields[type].Add(field);
+        registeredFields[type].Add(fieldType);
     }
 
     public static void UnRegisterDisplayField(UiHookup<DataField, FieldType, DataType> field, FieldType fieldType, DataField type) {
