@@ -18,14 +18,14 @@ public class AdManager : MonoBehaviour
         {
             // A missing key stores the current time, so the first interstitial waits a full
             // interval.
-            string str = PlayerPrefs.GetString("LastInterstitital", null);
-            if (string.IsNullOrEmpty(str))
+            string storedTime = PlayerPrefs.GetString("LastInterstitital", null);
+            if (string.IsNullOrEmpty(storedTime))
             {
                 var dateTime = System.DateTime.Now;
                 LastInterstitital = dateTime;
                 return dateTime;
             }
-            return System.DateTime.Parse(str);
+            return System.DateTime.Parse(storedTime);
         }
         set => PlayerPrefs.SetString("LastInterstitital", value.ToString());
     }
@@ -38,7 +38,7 @@ public class AdManager : MonoBehaviour
         yield return rewardDelay;
         if (giveReward)
         {
-            AdManager.onRewardedAdSuccess?.Invoke();
+            onRewardedAdSuccess?.Invoke();
         }
     }
 
@@ -80,7 +80,7 @@ public class AdManager : MonoBehaviour
             DWTD4.Settings.Inst.SetMusicMute(false);
 
         // AdEnd runs for interstitials too. The reward still pays only when giveReward was set.
-        base.StartCoroutine(CheckRewardCr());
+        StartCoroutine(CheckRewardCr());
         // Closing either ad type restarts the interstitial timer.
         LastInterstitital = System.DateTime.Now;
     }

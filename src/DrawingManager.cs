@@ -251,7 +251,7 @@ public class DrawingManager : MonoBehaviour
 
     private void SpawnEraserTrail()
     {
-        currentEraserTrail = ((Component)Pooling.Spawn(eraserTrailPrefab.gameObject, transform, Camera.main.ScreenToWorldPoint(Input.mousePosition).SetZ(0), Quaternion.identity, overflowAction: Pooling.OverflowAction.GrowPool)).GetComponent<TrailRenderer>();
+        currentEraserTrail = Pooling.Spawn(eraserTrailPrefab.gameObject, transform, Camera.main.ScreenToWorldPoint(Input.mousePosition).SetZ(0), Quaternion.identity, overflowAction: Pooling.OverflowAction.GrowPool).GetComponent<TrailRenderer>();
         // The trail's width is the eraser's diameter, tapering to 0. For example, a radius of 0.3
         // gives a width of 0.6.
         currentEraserTrail.startWidth = eraseRadius * 2;
@@ -374,7 +374,7 @@ public class DrawingManager : MonoBehaviour
             eraserInstance.transform.position = mousePos;
         }
 
-        // Phase 1: copy each line's renderer points into pool buffer i. If a line has several
+        // Copy each line's renderer points into pool buffer i. If a line has several
         // renderers, the buffer ends up holding the last renderer's points.
         lines.Clear();
 
@@ -427,7 +427,7 @@ public class DrawingManager : MonoBehaviour
             }
         }
 
-        // Phase 3: the first entries of lines match LineInstances one to one. recycleOffset counts
+        // The first entries of lines match LineInstances one to one. recycleOffset counts
         // removals so that i - recycleOffset stays the live index; for example, after line 0 is
         // recycled, old line 1 sits at index 0. Entries past that range are split-off pieces.
         int recycleOffset = 0;
@@ -498,8 +498,7 @@ public class DrawingManager : MonoBehaviour
                 line.lineRenderers[j].positionCount = 0;
             }
         }
-        var DrawnLineInstance = line.Init(cloneNumber++);
-        return DrawnLineInstance;
+        return line.Init(cloneNumber++);
     }
 
     void DrawVisibleLine()
@@ -513,14 +512,14 @@ public class DrawingManager : MonoBehaviour
         // for example, 3 to average with 1 trimmed leaves 2.
         if ((count = mouseCollider.GetContacts(mouseContacts)) > 0 && newVerticies_.Count == 0)
         {
-            int nonDot = 0;
+            int allowedContacts = 0;
             for (int i = 0; i < count; i++)
             {
                 if (mouseContacts[i].tag == "Anchor" || mouseContacts[i].tag == "DrawableCollider")
-                    nonDot++;
+                    allowedContacts++;
             }
 
-            if (nonDot != count)
+            if (allowedContacts != count)
             {
                 trimmedVerts++;
                 return;
@@ -543,7 +542,7 @@ public class DrawingManager : MonoBehaviour
         if (!(line.lineRenderers[0])) { return; }
         // Vertices are added until the cursor is within VerticesDistance of the last one, up to
         // the 512-entry buffer limit.
-        while (Vector2.Distance(mousePos, newVerticies_[posCount]) > VerticesDistance && newVerticies_.Count < 512)
+        while (Vector2.Distance(mousePos, newVerticies_[posCount]) > VerticesDistance && newVerticies_.Count < DrawnLine.MaxVerts)
         {
             // With forceEqualVertDistance, each vertex is placed exactly one step toward the
             // cursor, so a 0.2 jump gives 4 evenly spaced vertices. Otherwise the vertex goes at

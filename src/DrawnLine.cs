@@ -130,7 +130,7 @@ public class DrawnLine : PooledObject
 		UpdateCollider(_verts, true);
 
 		gameObject.layer = LayerMask.NameToLayer("Drawing");
-		CalculatesPrevCenterOfMassAndMass(_verts);
+		CalculateCenterOfMassAndMass(_verts);
 
 		for (int i = 0; i < lineRenderers.Length; i++)
 		{
@@ -249,13 +249,13 @@ public class DrawnLine : PooledObject
 			tmpMesh.triangles = triangles;
 			tmpMesh.RecalculateBounds();
 
-			float maxPencilDist = 0f;
+			float prefabLineLength = 0f;
 			if (Application.isPlaying)
 			{
-				var lastPencilLineRenderer = Game.Inst.CurrentPencilPrefab.linePrefab.lineRenderers[0];
-				for (int i = 0; i < lastPencilLineRenderer.positionCount - 1; i++)
+				var prefabLineRenderer = Game.Inst.CurrentPencilPrefab.linePrefab.lineRenderers[0];
+				for (int i = 0; i < prefabLineRenderer.positionCount - 1; i++)
 				{
-					maxPencilDist += (lastPencilLineRenderer.GetPosition(i) - lastPencilLineRenderer.GetPosition(i + 1)).magnitude;
+					prefabLineLength += (prefabLineRenderer.GetPosition(i) - prefabLineRenderer.GetPosition(i + 1)).magnitude;
 				}
 			}
 
@@ -267,7 +267,7 @@ public class DrawnLine : PooledObject
 					// Emission per unit length comes from the pencil prefab, so longer lines emit
 					// more. For example, a rate of 20 over a prefab length of 4 gives 5 per unit,
 					// so a 2-unit line emits 10.
-					float prefabEmission = Game.Inst.CurrentPencilPrefab.linePrefab.particleSystems[i].emission.rateOverTime.constant / maxPencilDist;
+					float prefabEmission = Game.Inst.CurrentPencilPrefab.linePrefab.particleSystems[i].emission.rateOverTime.constant / prefabLineLength;
 					emissionModule.rateOverTime = new ParticleSystem.MinMaxCurve(prefabEmission * len);
 				}
 
@@ -285,7 +285,7 @@ public class DrawnLine : PooledObject
 	/// COM is calculated by taking the areas and putting them into segments, calculating the COM in those segments and then adding them all together and dividing by the number of counts.
 	/// </summary>
 	/// <param name="_verts"></param>
-	private void CalculatesPrevCenterOfMassAndMass(PreallocList<Vector3> _verts)
+	private void CalculateCenterOfMassAndMass(PreallocList<Vector3> _verts)
 	{
 		centerOfMass = Vector2.zero;
 		centerOfMassCount = 0;
@@ -294,8 +294,8 @@ public class DrawnLine : PooledObject
 		// 1/massCenterPrecision of length, so longer segments weigh more.
 		for (int i = 0; i <= _verts.Count - 3; i++)
 		{
-			float attempt = Vector2.Distance((Vector2)_verts[i], (Vector2)_verts[i + 1]) * DrawingManager.Inst.massCenterPrecision;
-			for (int j = 0; j <= attempt; j++)
+			float sampleCount = Vector2.Distance(_verts[i], _verts[i + 1]) * DrawingManager.Inst.massCenterPrecision;
+			for (int j = 0; j <= sampleCount; j++)
 			{
 				centerOfMass += Vector2.Lerp(_verts[i], _verts[i + 1], .5f);
 				centerOfMassCount++;

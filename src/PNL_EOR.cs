@@ -104,9 +104,9 @@ public class PNL_EOR : MonoBehaviour
         // Checked every frame because ad availability and the jackpot state change while the
         // screen is open. In the editor the button shows even with no ad loaded.
         adAvailable = IronSource.Agent.isRewardedVideoAvailable();
-        bool coinsActive = CoinsEarned > 0 && !coinsMultiplied && !jackpotOverrideDoubleCoins && (adAvailable || Application.isEditor);
-        if (doubleCoinsButton.activeSelf != coinsActive)
-            doubleCoinsButton.SetActive(coinsActive);
+        bool showDoubleCoins = CoinsEarned > 0 && !coinsMultiplied && !jackpotOverrideDoubleCoins && (adAvailable || Application.isEditor);
+        if (doubleCoinsButton.activeSelf != showDoubleCoins)
+            doubleCoinsButton.SetActive(showDoubleCoins);
     }
 
     public void PrepareEor(int _stars, int _coins, bool reset = true)
@@ -121,7 +121,7 @@ public class PNL_EOR : MonoBehaviour
         for (int i = 0; i < eorBgImages.Length; i++)
             eorBgImages[i].color = Game.Inst.CurrentLevelSegment.CharacterArt.eorBgColor;
         eorTitleImage.color = Game.Inst.CurrentLevelSegment.CharacterArt.eorTitleColor;
-        levelNumtext.SetCSVLineNo(136); // Level {0} Completed!
+        levelNumtext.SetCSVLineNo((int)LocIDs.LevelComplete); // Level {0} Completed!
         levelNumtext.SetSubstituteStrings(new string[] { (Game.Inst.CurrentSketchbookStartLevel + (Game.Inst.CurrentLevelIndex + 1)).ToString() });
         characterImage.sprite = Game.Inst.CurrentLevelSegment.CharacterArt.eorSprite;
         jackpotBg.color = Game.Inst.CurrentLevelSegment.CharacterArt.eorJackpotColor;

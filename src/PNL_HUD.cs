@@ -51,7 +51,7 @@ public class PNL_HUD : MonoBehaviour
     public void InitForLevel()
     {
         drawingBtnAnim.Play("PressedState");
-        levelText.SetCSVLineNo(137); // Level {0}
+        levelText.SetCSVLineNo((int)LocIDs.Level); // Level {0}
         levelText.SetSubstituteStrings(new string[] { (Game.Inst.CurrentSketchbookStartLevel + (Game.Inst.CurrentLevelIndex + 1)).ToString() });
         starMarkerAnim2.Play("On");
         // Places the marker where the lead fraction equals the 2-star threshold relative to the

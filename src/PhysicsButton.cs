@@ -62,7 +62,7 @@ public class PhysicsButton : ResettableObject
 		// Waits until the button is still and last moved over 0.5s ago (moved at 3.0s means ready
 		// after 3.5s). If a tagged collider still touches, it returns unreleased, and only a later
 		// exit checks again.
-		releaseCheckIe = EdUtils.WaitForCondition (() => ReadyToMove, new System.Action (() => {
+		releaseCheckIe = EdUtils.WaitForCondition (() => ReadyToMove, () => {
 			int contactCount = collider.GetContacts (contacts);
 			for (int i = 0; i < contactCount; i++) {
 				if (contacts[i] && contacts[i].isActiveAndEnabled && effectedTags.Contains(contacts[i].tag)) {
@@ -72,7 +72,7 @@ public class PhysicsButton : ResettableObject
 			onRelease?.Invoke ();
 			buttonMovement.MoveBack ();
 			pushed = false;
-		}), float.PositiveInfinity);
+		}, float.PositiveInfinity);
 		StartCoroutine (releaseCheckIe);
 	}
 

@@ -40,7 +40,7 @@ public class Player : PooledObject
     private float directionMultiplier = 1;
     private float acceleration;
     private float initScaleX;
-    private ContactPoint2D[] contacts = new ContactPoint2D[30];
+    private ContactPoint2D[] contacts = new ContactPoint2D[MaxContacts];
     /// <summary>
     /// Must match the length of the contacts buffer, which is what GetContacts fills up to.
     /// </summary>

@@ -43,10 +43,10 @@ public class Rope : MonoBehaviour
 
         if (endJoint)
         {
-            Vector2 anc22Wp = endJoint.anchor.Rotated(endJoint.attachedRigidbody.rotation);
+            Vector2 anc2Wp = endJoint.anchor.Rotated(endJoint.attachedRigidbody.rotation);
             lr = AddLineRenderer(gameObject, new Vector3[] { startJoint.connectedAnchor, endJoint.connectedAnchor });
-            lr2 = AddLineRenderer(endJoint.gameObject, new Vector3[] { endJoint.attachedRigidbody.position + anc22Wp, endJoint.connectedAnchor });
-            prevEndSlack = endJoint.distance - ((endJoint.attachedRigidbody.position + anc22Wp) - ((Vector2)transform.position + endJoint.connectedAnchor)).magnitude;
+            lr2 = AddLineRenderer(endJoint.gameObject, new Vector3[] { endJoint.attachedRigidbody.position + anc2Wp, endJoint.connectedAnchor });
+            prevEndSlack = endJoint.distance - ((endJoint.attachedRigidbody.position + anc2Wp) - ((Vector2)transform.position + endJoint.connectedAnchor)).magnitude;
         }
 
         Simulate = false;
@@ -151,33 +151,27 @@ public class Rope : MonoBehaviour
         var epsilon = 0.001f;
         float left = 1;
         float right = 1;
-        float target;
-        float value;
 
         // Scales a down by 10 until the catenary is long enough and up by 10 until it is short
         // enough, bracketing the value for the bisection.
         do
         {
-            value = dist;
-            target = left / 10f;
-            left = target;
-        } while (GetCatenaryLength(value, target) < targetLength);
+            left /= 10f;
+        } while (GetCatenaryLength(dist, left) < targetLength);
 
         do
         {
-            value = dist;
-            target = right * 10f;
-            right = target;
-        } while (GetCatenaryLength(value, target) > targetLength);
+            right *= 10f;
+        } while (GetCatenaryLength(dist, right) > targetLength);
 
         float mid;
-        float x;
+        float length;
 
         do
         {
             mid = Mathf.Lerp(left, right, .5f);
-            x = GetCatenaryLength(dist, mid);
-            if (x < targetLength)
+            length = GetCatenaryLength(dist, mid);
+            if (length < targetLength)
             {
                 right = mid;
             }
@@ -185,7 +179,7 @@ public class Rope : MonoBehaviour
             {
                 left = mid;
             }
-        } while (Mathf.Abs((x / targetLength) - 1) > epsilon);
+        } while (Mathf.Abs((length / targetLength) - 1) > epsilon);
 
         float a = mid;
 
@@ -203,7 +197,7 @@ public class Rope : MonoBehaviour
 
             // Offsets each point by the curve height relative to the first point, so the two ends
             // stay at p1 and p2.
-            points[i] = Vector3.Lerp(p1, p2, t) - Vector3.down * (GetCatenaryPoint(t, dist, a) - minY);
+            points[i] = Vector3.Lerp(p1, p2, t) - Vector3.down * (yVal - minY);
             // z of -1 keeps the rope in front of z = 0 sprites.
             points[i] = points[i].SetZ(-1);
         }

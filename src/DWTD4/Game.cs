@@ -318,7 +318,7 @@ namespace DWTD4
                     int coinsEarned = Mathf.Max(0, coinsPerStar[stars] - coinsPerStar[GetStarRating(CurrentSketchbookIndex, CurrentLevelIndex)]);
                     if (Store.Inst.CoinBoostActive)
                     {
-                        coinsEarned += (int)((float)coinsEarned * RemoteSync.CoinBoostDurationMultiplier);
+                        coinsEarned += (int)(coinsEarned * RemoteSync.CoinBoostDurationMultiplier);
                     }
                     SetStarRating(stars);
                     PNL_EOR.Inst.PrepareEor(stars, coinsEarned);
@@ -506,7 +506,7 @@ namespace DWTD4
                     PanelManager.Instance.SwitchToScreen(PanelID.EOR, PanelID.LevelSelect);
                     PNL_EOR.Inst.RemoveCurrentLevel();
                 }
-                else if((PNL_SketchbookSelect.Inst && PNL_SketchbookSelect.Inst.isActiveAndEnabled && !PanelManager.Instance.panels[3].isActiveAndEnabled) || (PNL_MainMenu.Inst && PNL_MainMenu.Inst.isActiveAndEnabled))
+                else if((PNL_SketchbookSelect.Inst && PNL_SketchbookSelect.Inst.isActiveAndEnabled && !PanelManager.Instance.panels[(int)PanelID.Settings].isActiveAndEnabled) || (PNL_MainMenu.Inst && PNL_MainMenu.Inst.isActiveAndEnabled))
                 {
                     PanelManager.Instance.popupController.PopupOrQueue(PopupWindowContainer.PopupIDs.Quit);
                 }
