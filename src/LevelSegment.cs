@@ -391,7 +391,7 @@ public class LevelSegment : MonoBehaviour {
 			},
             () =>
             {
-                // Cleared before the fade so the index loop spawns a fresh pencil while this one
+                // Cleared before the fade so the next loop spawns a fresh pencil while this one
                 // fades.
                 Pencil outgoingPencil = hintPencilInstance;
                 hintPencilInstance = null;

@@ -31,7 +31,7 @@ public class UI_SketchbookButton : MonoBehaviour
         // level 22.
         for (int i = 0; i < index; i++) { startLevel += Game.Inst.sketchbookDefinitions[i].levelSegments.Count; }
         chapterImage.sprite = sketchbook.sprite;
-        // Shown as a 1-based inclusive range. Start level 22 with 15 levels reads "23-37".
+        // Shown as a 1-based inclusive range. 15 levels after level 22 read "23-37".
         for (int i = 0; i < levelTexts.Length; i++) { levelTexts[i].text = $"{startLevel + 1}-{startLevel + sketchbook.levelSegments.Count}"; }
         // Each level is worth at most three stars, so 15 levels give a maximum of 45.
         starsEarnedText.text = $"{sketchbook.StarsEarned}/{sketchbook.levelSegments.Count * 3}";
