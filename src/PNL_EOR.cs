@@ -75,11 +75,6 @@ public class PNL_EOR : MonoBehaviour
         panelAnim = GetComponent<Animator>();
     }
 
-    private void OnEnable()
-    {
-        adAvailable = IronSource.Agent.isRewardedVideoAvailable();
-    }
-
     void Update()
     {
         // On tap, skip to idle loop
