@@ -124,7 +124,9 @@ public class AdManager : MonoBehaviour
 
     public static void SetBannerShown(bool shown)
     {
-        if ((!shown || !RemoteSync.BannerEnabled && !Inst.debugForceBannerOn) && bannerShowing)
+        // A requested banner shows only while remote settings (or the debug switch) allow it.
+        bool show = shown && (RemoteSync.BannerEnabled || Inst.debugForceBannerOn);
+        if (!show && bannerShowing)
         {
             // The editor toggles a placeholder object instead of the SDK banner.
             if (Application.isEditor)
@@ -136,7 +138,7 @@ public class AdManager : MonoBehaviour
                 IronSource.Agent.hideBanner();
             }
         }
-        else if (shown && (RemoteSync.BannerEnabled || Inst.debugForceBannerOn) && !bannerShowing)
+        else if (show && !bannerShowing)
         {
             if (Application.isEditor)
             {
@@ -149,7 +151,7 @@ public class AdManager : MonoBehaviour
         }
         // Stores the requested state, and whether a banner is now shown, whichever branch ran.
         bannerRequested = shown;
-        bannerShowing = shown && (RemoteSync.BannerEnabled || Inst.debugForceBannerOn);
+        bannerShowing = show;
     }
     public static void UpdateBanner()
     {
